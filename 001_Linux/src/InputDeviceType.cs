@@ -1,0 +1,9 @@
+#nullable disable
+internal enum InputDeviceType
+{
+  Joystick,
+  Gamepad,
+  Keyboard,
+  Mouse,
+  Unknown,
+}

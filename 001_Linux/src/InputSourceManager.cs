@@ -1,0 +1,97 @@
+internal class InputSourceManager : System.IDisposable, Rewired.Interfaces.IInputSource
+{
+	private UdevInputWatcher watcher;
+
+	private System.Collections.Generic.List<IInputDevice> devices;
+
+	private bool disposed;
+
+	[Rewired.CustomObfuscation(rename = false)]
+	public event System.Action DeviceChangedEvent;
+
+	public InputSourceManager(Rewired.Config.UpdateLoopSetting updateLoopSetting, bool option1, bool option2, bool option3, bool option4)
+	{
+		try
+		{
+			watcher = new UdevInputWatcher();
+		}
+		catch (System.Exception)
+		{
+			Dispose();
+			throw;
+		}
+		watcher.DevicesChanged += OnDevicesChanged;
+		RefreshDevices();
+	}
+
+	[Rewired.CustomObfuscation(rename = false)]
+	public void Update()
+	{
+		watcher.DispatchEvents();
+	}
+
+	[Rewired.CustomObfuscation(rename = false)]
+	public void UpdateDevices(Rewired.UpdateLoopType updateLoop)
+	{
+		for (int i = 0; i < devices.Count; i++)
+		{
+			((IController)devices[i]).Update(updateLoop);
+		}
+	}
+
+	[Rewired.CustomObfuscation(rename = false)]
+	public void UpdateFinished()
+	{
+		for (int i = 0; i < devices.Count; i++)
+		{
+			IInputDevice device = devices[i];
+			if (device != null)
+			{
+				((IController)device).UpdateFinished();
+			}
+		}
+	}
+
+	[Rewired.CustomObfuscation(rename = false)]
+	public System.Collections.Generic.IList<T> GetJoysticks<T>() where T : class
+	{
+		return devices as System.Collections.Generic.IList<T>;
+	}
+
+	private void RefreshDevices()
+	{
+		devices = watcher.GetJoysticks();
+	}
+
+	private void OnDevicesChanged()
+	{
+		RefreshDevices();
+		if (this.DeviceChangedEvent != null)
+		{
+			this.DeviceChangedEvent();
+		}
+	}
+
+	public void Dispose()
+	{
+		Dispose2(true);
+		System.GC.SuppressFinalize(this);
+	}
+
+	~InputSourceManager()
+	{
+		Dispose2(false);
+	}
+
+	protected virtual void Dispose2(bool disposing)
+	{
+		if (!disposed)
+		{
+			if (disposing && watcher != null)
+			{
+				watcher.Dispose();
+			}
+			disposed = true;
+		}
+	}
+}

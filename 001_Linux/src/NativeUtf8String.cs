@@ -1,0 +1,76 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+
+internal struct NativeUtf8String
+{
+	public unsafe NativeUtf8String(void* a)
+	{
+		this.pointer = a;
+	}
+
+	[SpecialName]
+	public unsafe static NativeUtf8String FromPointer(void* a)
+	{
+		return new NativeUtf8String(a);
+	}
+
+	[SpecialName]
+	public static string ToManagedString(NativeUtf8String a)
+	{
+		return a.ToString();
+	}
+
+	public override unsafe string ToString()
+	{
+		if (this.pointer == null)
+		{
+			return string.Empty;
+		}
+		return NativeUtf8String.ReadUtf8(this.pointer);
+	}
+
+	private unsafe static string ReadUtf8(void* a)
+	{
+		if (a == null)
+		{
+			return string.Empty;
+		}
+		byte* ptr = (byte*)a;
+		int i;
+		for (i = 0; ptr[i] != 0; i++)
+		{
+		}
+		if (i == 0)
+		{
+			return string.Empty;
+		}
+		string @string;
+		lock (NativeUtf8String.bufferLock)
+		{
+			if (NativeUtf8String.buffer.Length < i)
+			{
+				NativeUtf8String.GrowBuffer(i);
+			}
+			Marshal.Copy(new IntPtr(a), NativeUtf8String.buffer, 0, i);
+			@string = Encoding.UTF8.GetString(NativeUtf8String.buffer, 0, i);
+		}
+		return @string;
+	}
+
+	private static void GrowBuffer(int a)
+	{
+		int i;
+		for (i = NativeUtf8String.buffer.Length; i < a; i += 100)
+		{
+		}
+		NativeUtf8String.buffer = new byte[i];
+	}
+
+	private unsafe void* pointer;
+
+	private static byte[] buffer = new byte[255];
+
+	private static readonly object bufferLock = new object();
+}

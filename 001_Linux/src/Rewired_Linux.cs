@@ -1,0 +1,473 @@
+using System;
+
+internal abstract partial class VibrationSourceBase : IDisposable, IController
+{
+    private readonly DeviceInfo deviceInfo;
+    private AccessMode accessMode;
+    protected bool isInitialized;
+    private bool disposed;
+
+    public abstract InputDeviceType Device { get; }
+
+    protected abstract void OnInitialize();
+
+    public abstract void Update(Rewired.UpdateLoopType updateLoop);
+
+    public abstract void UpdateFinished();
+
+    public abstract void SetVibration(int motorIndex, float level, bool stopOtherMotors);
+
+    public abstract void StopVibration();
+
+    private int handle = -1;
+
+    protected bool IsHandleValid => handle >= 0;
+
+    protected int Handle => handle;
+
+    protected bool CanWrite => IsHandleValid && (accessMode == AccessMode.ReadWrite || accessMode == AccessMode.Write);
+
+    public VibrationSourceBase(DeviceInfo deviceInfo)
+    {
+        if (deviceInfo == null)
+        {
+            throw new System.ArgumentNullException("deviceInfo");
+        }
+        this.deviceInfo = deviceInfo;
+        Initialize();
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public string Name()
+    {
+        return deviceInfo.Path;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public string SerialNumber()
+    {
+        return deviceInfo.SerialText;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public string Manufacturer()
+    {
+        return deviceInfo.ManufacturerName;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public int VendorId()
+    {
+        return deviceInfo.VendorIdentifier;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public int ProductId()
+    {
+        return deviceInfo.ProductIdentifier;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public Rewired.PidVid ProductKey()
+    {
+        return deviceInfo.VidPid;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public System.Guid InstanceGuid()
+    {
+        return deviceInfo.InstanceId;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public bool IsConnected2()
+    {
+        return deviceInfo.IsPresent;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public Rewired.Controller.Extension ExtensionInfo()
+    {
+        return null;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public bool SupportsVibration2()
+    {
+        return deviceInfo.Capabilities.HasRumble;
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public int MotorCount()
+    {
+        if (!SupportsVibration)
+        {
+            return 0;
+        }
+        return 2;
+    }
+
+    public void Reset()
+    {
+    }
+
+    public void Clear()
+    {
+    }
+
+    public bool HasFeature(DeviceInfo deviceInfo)
+    {
+        if (deviceInfo == null) return false;
+        return this.deviceInfo.IsSameDevice(deviceInfo);
+    }
+
+    protected bool TryAcquire(AccessMode wantedMode)
+    {
+        if (IsHandleValid)
+        {
+            if (accessMode == wantedMode) return true;
+            if (!Release()) return false;
+        }
+        handle = NativeFile.OpenFile(deviceInfo.InstancePath, ToOpenFlags(wantedMode), 0);
+        if (handle < 0) return false;
+        NativeFile.ControlFile(handle, 4, 4000);
+        accessMode = wantedMode;
+        return true;
+    }
+
+    protected bool Release()
+    {
+        if (!IsHandleValid) return true;
+        int result = NativeFile.CloseFile(handle);
+        if (result < 0) return false;
+        handle = -1;
+        accessMode = AccessMode.Read;
+        return true;
+    }
+
+    private void Initialize()
+    {
+        if (!TryAcquire(AccessMode.Read)) return;
+        if (ReadCapabilities(deviceInfo.Capabilities) && !TryAcquire(AccessMode.ReadWrite))
+        {
+            TryAcquire(AccessMode.Read);
+        }
+        OnInitialize();
+    }
+
+    private bool ReadCapabilities(DeviceCapabilities descriptor)
+    {
+        if (!IsHandleValid) return false;
+        int numWordsNeeded = 1 + 50 / NativeBitUtility.PointerSize;
+        int numBytesNeeded = numWordsNeeded * NativeBitUtility.PointerSize;
+        Rewired.Utils.Classes.Data.NativeBuffer buf = new Rewired.Utils.Classes.Data.NativeBuffer(numWordsNeeded * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
+        long result = NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(21, numBytesNeeded), (nint)buf);
+        if (result < 0) return false;
+        descriptor.HasSine = NativeBitUtility.IsBitSet(90, (nint)buf);
+        descriptor.HasConstant = NativeBitUtility.IsBitSet(82, (nint)buf);
+        descriptor.HasSquare = NativeBitUtility.IsBitSet(88, (nint)buf);
+        descriptor.HasTriangle = NativeBitUtility.IsBitSet(89, (nint)buf);
+        descriptor.HasSawUp = NativeBitUtility.IsBitSet(91, (nint)buf);
+        descriptor.HasSawDown = NativeBitUtility.IsBitSet(92, (nint)buf);
+        descriptor.HasRamp = NativeBitUtility.IsBitSet(87, (nint)buf);
+        descriptor.HasSpring = NativeBitUtility.IsBitSet(83, (nint)buf);
+        descriptor.HasFriction = NativeBitUtility.IsBitSet(84, (nint)buf);
+        descriptor.HasDamper = NativeBitUtility.IsBitSet(85, (nint)buf);
+        descriptor.HasInertia = NativeBitUtility.IsBitSet(86, (nint)buf);
+        descriptor.HasCustom = NativeBitUtility.IsBitSet(93, (nint)buf);
+        descriptor.HasGain = NativeBitUtility.IsBitSet(96, (nint)buf);
+        descriptor.HasAutocenter = NativeBitUtility.IsBitSet(97, (nint)buf);
+        descriptor.HasRumble = NativeBitUtility.IsBitSet(80, (nint)buf);
+        NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeVersionRequest(), out long effectCountResult);
+        descriptor.EffectCount = (int)effectCountResult;
+        return true;
+    }
+
+    private int ToOpenFlags(AccessMode value)
+    {
+        switch (value)
+        {
+            case AccessMode.Read:
+                return 0;
+            case AccessMode.Write:
+                return 1;
+            case AccessMode.ReadWrite:
+                return 2;
+            default:
+                throw new System.ArgumentOutOfRangeException("value");
+        }
+    }
+
+    protected enum AccessMode
+    {
+        Read,
+        Write,
+        ReadWrite,
+    }
+
+    public void Dispose()
+    {
+        Dispose4(true);
+        System.GC.SuppressFinalize(this);
+    }
+
+    ~VibrationSourceBase()
+    {
+        Dispose4(false);
+    }
+
+    protected virtual void Dispose4(bool disposing)
+    {
+        if (disposed) return;
+        Release();
+        disposed = true;
+    }
+}
+
+internal class DeviceInfo
+{
+    public string DisplayName;
+    public readonly DeviceStrings Strings;
+    public readonly DeviceCapabilities Capabilities;
+    public string Vendor;
+    public string Suffix;
+    public string ProductName;
+    public string DevicePath;
+    public string InstancePath;
+    public string HardwareId;
+    public string Path;
+    public bool IsVirtual;
+    public bool IsPresent;
+    public string ProductLabel;
+    public string ClassName;
+    public string Description;
+    public int VendorIdentifier;
+    public int ProductIdentifier;
+    public string ManufacturerName;
+    public string SerialText;
+    public string FirmwareVersion;
+    public Rewired.PidVid VidPid;
+    public System.Guid InstanceId;
+
+    public DeviceInfo()
+    {
+        Strings = new DeviceStrings();
+        Capabilities = new DeviceCapabilities();
+    }
+
+    public void ComputeIdentity()
+    {
+        VidPid = new Rewired.PidVid((ushort)ProductIdentifier, (ushort)VendorIdentifier);
+        InstanceId = Rewired.Utils.MiscTools.CreateGuidHashSHA1(InstancePath);
+    }
+
+    public bool IsSameDevice(DeviceInfo deviceInfo)
+    {
+        if (deviceInfo == null) return false;
+        if (VendorIdentifier != deviceInfo.VendorIdentifier) return false;
+        if (ProductIdentifier != deviceInfo.ProductIdentifier) return false;
+        if (SerialText != deviceInfo.SerialText) return false;
+        if (IsPresent != deviceInfo.IsPresent) return false;
+        if (InstancePath != deviceInfo.InstancePath) return false;
+        return true;
+    }
+
+    public class DeviceStrings
+    {
+        public string Label;
+        public string Caption;
+        public string Tooltip;
+        public string Category;
+        public string Subcategory;
+        public string Family;
+        public string Model;
+        public string Edition;
+        public string Revision;
+
+        public DeviceStrings()
+        {
+        }
+    }
+}
+
+internal class AxisState : InputSourceBase
+{
+    public readonly AxisRange2 range;
+    private readonly AxisRange axisRange;
+    private bool isAbsolute;
+    private double lastUpdateTime;
+
+    public bool IsAbsolute => isAbsolute;
+
+    public float Value2
+    {
+        get
+        {
+            if (range.HasRange)
+            {
+                if (RawValue == range.Zero)
+                {
+                    return 0.0f;
+                }
+                else
+                {
+                    return Rewired.Utils.MathTools.ValueInNewRange((float)RawValue, (float)range.Minimum, (float)range.Maximum, -1.0f, 1.0f);
+                }
+            }
+            else
+            {
+                if (isAbsolute)
+                {
+                    int zeroValue = axisRange != null ? axisRange.Zero : 0;
+                    if (axisRange != null && axisRange.Timeout > 0.0f && Rewired.ReInput.realTime > lastUpdateTime + axisRange.Timeout)
+                    {
+                        RawValue = zeroValue;
+                    }
+                    if (axisRange != null)
+                    {
+                        return Rewired.Utils.MathTools.ValueInNewRange((float)RawValue, (float)axisRange.Minimum, (float)axisRange.Maximum, -1.0f, 1.0f);
+                    }
+                    else
+                    {
+                        return RawValue;
+                    }
+                }
+                else
+                {
+                    return RawValue;
+                }
+            }
+        }
+    }
+
+    private AxisState(int id, AxisRange axisRange = null) : base(id)
+    {
+        range = AxisRange2.CreateEmpty();
+        this.axisRange = axisRange;
+        SetValue(0, Rewired.ReInput.realTime);
+    }
+
+    private AxisState(int id, AxisRangeSettings axisInfo) : base(id)
+    {
+        range = AxisRange2.FromSettings(axisInfo);
+        SetValue(axisInfo.DefaultValue, Rewired.ReInput.realTime);
+    }
+
+    public void SetValue(int value, double time)
+    {
+        RawValue = value;
+        lastUpdateTime = time;
+        if (!EverTrue)
+        {
+            if (value != 0)
+            {
+                EverTrue = true;
+            }
+        }
+    }
+
+    public void AddValue(int value, double time)
+    {
+        SetValue(RawValue + value, time);
+    }
+
+    public static AxisState Create(int id)
+    {
+        return new AxisState(id);
+    }
+
+    public static AxisState CreateAbsolute(int id, AxisRange axisRange)
+    {
+        return new AxisState(id, axisRange) { isAbsolute = true };
+    }
+
+    public static AxisState CreateFromSettings(int id, AxisRangeSettings settings)
+    {
+        return new AxisState(id, settings);
+    }
+}
+
+internal class AxisRange2
+{
+    public readonly bool HasRange;
+    public readonly int Minimum;
+    public readonly int Maximum;
+    public int Fuzz;
+    public int Flat;
+    public readonly int Resolution;
+    public readonly int Zero;
+
+    public static AxisRange2 Create(int minimum, int maximum, int fuzz, int flat, int resolution)
+    {
+        return new AxisRange2(minimum, maximum, fuzz, flat, resolution);
+    }
+
+    public static AxisRange2 CreateEmpty()
+    {
+        return new AxisRange2();
+    }
+
+    private AxisRange2()
+    {
+        HasRange = false;
+    }
+
+    private AxisRange2(int minimum, int maximum, int fuzz, int flat, int resolution)
+    {
+        HasRange = true;
+        Minimum = minimum;
+        Maximum = maximum;
+        Fuzz = fuzz;
+        Flat = flat;
+        Resolution = resolution;
+        if (minimum >= maximum)
+        {
+            minimum = -32768;
+            maximum = 32767;
+        }
+        if (minimum < 0 && maximum > 0)
+        {
+            Zero = maximum + 1 + minimum;
+        }
+        else if (minimum < maximum && maximum > 0)
+        {
+            Zero = maximum + 1 >> 1;
+        }
+        else
+        {
+            Zero = 0;
+        }
+    }
+
+    public override string ToString()
+    {
+        if (HasRange)
+        {
+            return "isAbsolute: " + HasRange.ToString() + " Min: " + Minimum.ToString() + " Max: " + Maximum.ToString() + " Zero: " + Zero.ToString() + " Fuzz: " + Fuzz.ToString() + " Flat: " + Flat.ToString() + " Res: " + Resolution.ToString();
+        }
+        else
+        {
+            return "isAbsolute: " + HasRange.ToString();
+        }
+    }
+
+    [System.Runtime.CompilerServices.SpecialName]
+    public static AxisRange2 FromSettings(AxisRangeSettings settings)
+    {
+        if (settings == null)
+        {
+            return null;
+        }
+        else
+        {
+            return Create(settings.Minimum, settings.Maximum, settings.Fuzz, settings.Flat, settings.Resolution);
+        }
+    }
+}
+
+internal class DefaultAxis : InputSourceBase
+{
+    public DefaultAxis() : base(0)
+    {
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+
+internal class StickAngleInput : InputSourceBase {
+
+    public readonly int AxisIndex;
+    private int secondaryValue;
+    private AxisRange2 axisRangeX;
+    private AxisRange2 axisRangeY;
+    private double ignoreInputUntilTime;
+    private bool ignoringInput;
+
+    public int Angle {
+        get {
+            if (RawValue == 0 && secondaryValue == 0) return -1;
+            int angle = (int)(Math.Atan2((double)RawValue, (double)(secondaryValue * -1f)) * 180 / Math.PI);
+            if (angle < 0) angle += 360;
+            return angle * 100;
+        }
+    }
+
+    public StickAngleInput(int index, int axisIndex, AxisRangeSettings xSettings, AxisRangeSettings ySettings) : base(index) {
+        AxisIndex = axisIndex;
+        axisRangeX = AxisRange2.FromSettings(xSettings);
+        axisRangeY = AxisRange2.FromSettings(ySettings);
+        double time = Rewired.ReInput.realTime;
+        SetAxis(0, 0, time);
+        SetAxis(0, 1, time);
+        ignoreInputUntilTime = Rewired.ReInput.time.unscaledTime + 1d;
+        ignoringInput = true;
+    }
+
+    public void SetAxis(int value, int axis, double time) {
+        if (ignoringInput) {
+            if (Rewired.ReInput.time.unscaledTime > ignoreInputUntilTime) ignoringInput = false;
+            else return;
+        }
+
+        if (axis == 0) RawValue = value;
+        else secondaryValue = value;
+
+        if (!EverTrue && value != 0) EverTrue = true;
+    }
+
+}

@@ -1,0 +1,334 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Rewired.Utils;
+using Rewired.Utils.Classes.Data;
+
+internal class UdevInputWatcher : IDisposable {
+
+    private Thread m_Thread; // thread object
+    private volatile bool m_terminateThread; // flag to terminate thread
+    private volatile IntPtr m_udev; // udev object
+    private volatile int m_udevMonFD; // udev monitor's file descriptor
+    private volatile IntPtr m_udevMon; // udev monitor object
+    private volatile Queue<UdevEvent> m_DeviceEventQueue; // device event queue
+    private volatile Queue<UdevEvent> m_DeviceEventProcessingQueue; // device event queue that is being processed
+    private volatile List<IController> m_controllers; // list of joystick controllers
+    private NativeBuffer m_buffer; // file descriptor set used with select
+    private NativeBuffer m_timeout; // timeout passed to select
+    private bool m_Disposed; // flag that disposable components are disposed
+
+    /// <summary>
+    /// Field declaration for DevicesChanged() event.
+    /// This is called when a joystick is connected or disconnected.
+    /// </summary>
+    public event Action DevicesChanged;
+
+    /// <summary>
+    /// Constructor.
+    /// Device events are collected on a separate thread.
+    /// </summary>
+    public UdevInputWatcher() {
+        // Allocate collections
+        m_DeviceEventQueue = new Queue<UdevEvent>();
+        m_DeviceEventProcessingQueue = new Queue<UdevEvent>();
+        m_controllers = new List<IController>();    
+
+        // create a udev object and query immediately to see if there are any controllers already connected
+        try {
+            m_udev = LibudevLoader.GetLibraryHandle();
+            if(m_udev == IntPtr.Zero) return;
+        } catch(Exception) {
+            throw;
+        }
+
+        // start a udev monitor
+        StartUdevMonitor(m_udev);
+
+        // query for currently connected joysticks
+        QueryJoysticks(m_udev);
+
+        // Create and start thread
+        m_Thread = new Thread(ThreadProc);
+        m_Thread.Start();
+        while(!m_Thread.IsAlive); // spin until thread starts to reduce chance of calling Dispose() while thread is starting
+    }
+
+    /// <summary>
+    /// Processes queued device events and raises DevicesChanged if any occurred since the last call.
+    /// </summary>
+    public void DispatchEvents() {
+        // Get any items in the main queue
+        bool enqueued = false;
+        lock(m_DeviceEventQueue) {
+            while(m_DeviceEventQueue.Count > 0) m_DeviceEventProcessingQueue.Enqueue(m_DeviceEventQueue.Dequeue());
+        }
+
+        // Remove any events that have occured since last query
+        while(m_DeviceEventProcessingQueue.Count > 0) {
+            m_DeviceEventProcessingQueue.Dequeue();
+            enqueued = true;
+        }
+
+        // Call changed event if an event has occurred since last query
+        if(enqueued) OnControllerChanged();
+    }
+
+    /// <summary>
+    /// Gets all joystick controllers that currently exist.
+    /// </summary>
+    /// <returns>List of all joystick controllers that currently exist.</returns>
+    public List<IInputDevice> GetJoysticks() {
+        var list = new List<IInputDevice>();
+        lock(m_controllers) {
+            for(int i = 0; i < m_controllers.Count; i++) {
+                if(!(m_controllers[i] is IInputDevice)) continue;
+                list.Add(m_controllers[i] as IInputDevice);
+            }
+        }
+        return list;
+    }
+
+    private void StartUdevMonitor(IntPtr udev) {
+        m_buffer = NativeBitArray.CreateBuffer();
+        m_timeout = new NativeBuffer(DeviceHandles.HandlePair.ByteSize);
+        m_udevMon = LibudevLoader.GetLinkHandle(udev, "udev");
+        LibudevLoader.SetTagValue(m_udevMon, "input", null);
+        LibudevLoader.GetMajorNumber(m_udevMon);
+        m_udevMonFD = LibudevLoader.GetMinorNumber(m_udevMon);
+    }
+
+    private void QueryJoysticks(IntPtr udev) {
+
+        DeviceExclusionList.Reset();
+
+        IntPtr enumerate = IntPtr.Zero;
+        List<DeviceInfo> udevJoysticks = new List<DeviceInfo>();
+        try { 
+            enumerate = LibudevLoader.GetDeviceParent(udev);
+            LibudevLoader.SetDeviceProperty(enumerate, "input");
+            LibudevLoader.SetSysattrValue(enumerate, "event*");
+            LibudevLoader.GetDeviceNumber(enumerate);
+            for(IntPtr cur = LibudevLoader.GetDeviceNode(enumerate); cur != IntPtr.Zero; cur = LibudevLoader.GetParentHandle(cur)) {
+
+                string syspath = NativeUtf8String.ToManagedString(LibudevLoader.GetTagString(cur));
+                IntPtr dev = LibudevLoader.GetDeviceByName(udev, syspath);
+                if(dev == IntPtr.Zero) continue;
+
+                // Check the parent device to see if this is a joystick device and obtain what we need from its properties
+                IntPtr parent = LibudevLoader.GetNextDevice(dev);
+                DeviceInfo udevJoystick;
+                if(parent != IntPtr.Zero && LibudevLoader.GetDevnodeString(parent).ToString().StartsWith("input") && IsJoystickDevice(parent)) {
+
+                    udevJoystick = new DeviceInfo();
+                    IntPtr bluetoothdev = LibudevLoader.FindDevice(dev, "bluetooth", "link");
+                    udevJoystick.IsPresent = bluetoothdev != IntPtr.Zero;
+                    udevJoystick.DisplayName = NativeUtf8String.ToManagedString(LibudevLoader.GetDevTypeString(parent));
+                    udevJoystick.Path = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "name")));
+                    try { udevJoystick.VendorIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/vendor")), 16); } catch { }
+                    try { udevJoystick.ProductIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/product")), 16); } catch { }
+                    if(!DeviceExclusionList.IsExcluded((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
+                        udevJoysticks.Add(udevJoystick);
+
+                        // Database fields
+                        udevJoystick.ProductLabel = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/bustype"));
+                        udevJoystick.Description = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/version"));                    
+                        
+                        // Get info from parent if udev device is for a bluetooth joystick
+                        // Otherwise get manufacturer, product and serial from the parent USB device
+                        if(udevJoystick.IsPresent) {
+                            udevJoystick.ClassName = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(bluetoothdev, "address"));
+                            udevJoystick.SerialText = udevJoystick.Path;
+                        } else {
+                            IntPtr usbdev = LibudevLoader.FindDevice(dev, "usb", "usb_device");
+                            if(usbdev != IntPtr.Zero) {
+                                udevJoystick.ManufacturerName = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "manufacturer")));
+                                udevJoystick.SerialText = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "product")));
+                                udevJoystick.FirmwareVersion = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "serial")));
+                            } else {
+                                udevJoystick.SerialText =  udevJoystick.Path;
+                            }
+                        }
+
+                        // Capabilities
+                        udevJoystick.Strings.Abs = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/abs"));
+                        udevJoystick.Strings.Ev = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/ev"));
+                        udevJoystick.Strings.Ff = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/ff"));
+                        udevJoystick.Strings.Key = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/key"));
+                        udevJoystick.Strings.Led = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/led"));
+                        udevJoystick.Strings.Msc = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/msc"));
+                        udevJoystick.Strings.Rel = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/rel"));
+                        udevJoystick.Strings.Snd = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/snd"));
+                        udevJoystick.Strings.Sw = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/sw"));
+
+                        // event device
+                        udevJoystick.Vendor = NativeUtf8String.ToManagedString(LibudevLoader.GetDevTypeString(dev));
+                        udevJoystick.Suffix = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnodeString(dev));
+                        udevJoystick.ProductName = NativeUtf8String.ToManagedString(LibudevLoader.GetDriverString(dev));
+                        udevJoystick.DevicePath = NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(dev));
+                        udevJoystick.InstancePath = NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(dev));
+                        udevJoystick.HardwareId = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnameString(dev));
+                        udevJoystick.IsVirtual = LibudevLoader.GetAttributeCount(dev) == 1;
+                        udevJoystick.ComputeIdentity();
+                    }
+                }
+                if(dev != IntPtr.Zero) {
+                    LibudevLoader.CloseEnumerator(dev);
+                }
+            }
+        } catch {
+        } finally {
+            if(enumerate != IntPtr.Zero) LibudevLoader.UnloadLibrary(enumerate);
+        }
+
+        UpdateControllers(udevJoysticks);
+    }
+
+    private void UpdateControllers(List<DeviceInfo> udevJoysticks) {
+
+        // Create a new list that will house current joystick controllers
+        List<IController> newList = new List<IController>();
+
+        // Obtain a lock for the exclusive use of the m_controllers list while changes are being made
+        lock(m_controllers) {
+
+            // Loop through queried joysticks and reuse existing controllers for devices that are already known
+            for(int i = 0; i < udevJoysticks.Count; i++) {
+                var udev = udevJoysticks[i];
+                if(udev == null) continue;
+
+                // Search for an existing controller for the same device
+                var ctrlWithSyspath = GetControllerWithDevicePath(m_controllers, udev);
+                if(ctrlWithSyspath != null) {
+                    // Controller for the same device found. Use this controller instead.
+                    newList.Add((IController)ctrlWithSyspath);
+                    continue;
+                }
+
+                // No controller for the same device exists, add a new controller
+                var newCtrl = new HidJoystick(udev);
+                if(newCtrl.IsConnected3 == false) newCtrl.Dispose();
+                else newList.Add((IController)newCtrl);
+            }
+            
+            // Update the master controllers list with the new list
+            m_controllers.Clear();
+            for(int i = 0; i < newList.Count; i++) m_controllers.Add(newList[i]);
+        }
+    }
+
+    private void OnControllerChanged() {
+        // Query for joysticks
+        QueryJoysticks(m_udev);
+
+        // Call changed event
+        if(DevicesChanged != null) DevicesChanged();
+    }
+
+    // Searches for a controller for the same device. Returns null if not found.
+    private VibrationSourceBase GetControllerWithDevicePath(List<IController> list, DeviceInfo deviceData) {
+        if(list == null || deviceData == null) return null;
+
+        // Search for controller for the same device
+        for(int i = 0; i < list.Count; i++) {
+            var ctrl = list[i] as VibrationSourceBase;
+            if(ctrl != null && ctrl.HasFeature(deviceData)) return ctrl;
+        }
+        return null;
+    }
+
+    // Checks for a joystick
+    private static bool IsJoystickDevice(IntPtr id) {
+
+        // ID_INPUT_JOYSTICK - Set by udev
+        // js#/dev - Query if kernel would return a valid /dev/input/js# value when called
+        // Gamepad VID/PID - Supported hardware device VID/PIDs
+
+        if(HasJoystickProperty(id)) return true;
+
+        for(int i = 0; i < 32; i++) if(!String.IsNullOrEmpty(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "js" + i.ToString() + "/dev")))) return true;
+
+        try {
+            ushort vid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "id/vendor")), 16);
+            ushort pid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "id/product")), 16);
+            if(HidJoystick.IsSupportedDevice(vid, pid)) return true;
+        } catch {
+            return false;
+        }
+
+        return false;
+    }
+
+    private static bool HasJoystickProperty(IntPtr id) {
+        string joystick = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrString(id, "ID_INPUT_JOYSTICK"));
+        if(String.IsNullOrEmpty(joystick)) return false;
+        
+        int val;
+        if(!int.TryParse(joystick, out val)) return false;
+        return val > 0;
+    }
+
+    private void ThreadProc() {
+        // Thread is started as soon as this object is created
+        while(!m_terminateThread) {
+            PollMonitor(m_udevMonFD, m_udevMon);
+            Thread.Sleep(250);
+        }
+    }
+
+    private void PollMonitor(int udevMonFD, IntPtr udevMon) {
+        lock(m_DeviceEventQueue) {
+            NativeBitArray.ClearBuffer(m_buffer);
+            NativeBitArray.SetBit(udevMonFD, m_buffer);
+            while(NativeBitArray.select(udevMonFD + 1, (IntPtr)m_buffer, IntPtr.Zero, IntPtr.Zero, (IntPtr)m_timeout) >= 0 && NativeBitArray.TestBit(udevMonFD, m_buffer)) {
+                // Get device
+                IntPtr id = LibudevLoader.GetSeqnumHandle(udevMon);
+                if(id == IntPtr.Zero) return;
+                // Get action type
+                NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyString(id));
+                var evt = new UdevEvent(NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetSubsystemString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetSysnameString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyString(id)));
+                m_DeviceEventQueue.Enqueue(evt);
+                LibudevLoader.CloseEnumerator(id);
+            }
+        }
+    }
+
+    private void TerminateThread(bool join) {
+        if(m_Thread == null) return;
+        m_terminateThread = true;
+        if(join) while(m_Thread.IsAlive);
+    }
+
+    #region IDispose
+
+    public void Dispose() {
+        Dispose3(true);
+        GC.SuppressFinalize(this);
+    }
+
+    ~UdevInputWatcher() {
+        Dispose3(false);
+    }
+
+    protected virtual void Dispose3(bool disposing) {
+        if(m_Disposed) return;
+
+        // Release managed resources
+        if(disposing) {
+            for(int i = 0; i < m_controllers.Count; i++) {
+                if(m_controllers[i] != null) m_controllers[i].Dispose();
+            }
+            m_controllers.Clear();
+        }
+
+        // Release platform resources
+        TerminateThread(true);
+
+        if(m_udev != IntPtr.Zero) LibudevLoader.ReleaseLibraryHandle(m_udev);
+
+        m_Disposed = true;
+    }
+
+    #endregion IDispose
+
+}

@@ -829,9 +829,9 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
                 if (axisMap.sourceHatDirection == AxisDirection.Vertical)
                 {
                     val = HatDirectionToAngle(hatDirectionAngle, AxisDirection.Vertical);
-                    if (axisMap.sourceHatRange != AxisRange.Full)
+                    if (axisMap.sourceHatRange != Rewired.AxisRange.Full)
                     {
-                        if (axisMap.sourceHatRange == AxisRange.Positive)
+                        if (axisMap.sourceHatRange == Rewired.AxisRange.Positive)
                         {
                             if (val < 0.0f) return 0.0f;
                         }
@@ -844,9 +844,9 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
                 else
                 {
                     val = HatDirectionToAngle(hatDirectionAngle, AxisDirection.Horizontal);
-                    if (axisMap.sourceHatRange != AxisRange.Full)
+                    if (axisMap.sourceHatRange != Rewired.AxisRange.Full)
                     {
-                        if (axisMap.sourceHatRange == AxisRange.Positive)
+                        if (axisMap.sourceHatRange == Rewired.AxisRange.Positive)
                         {
                             if (val < 0.0f) return 0.0f;
                         }

@@ -18,4 +18,7 @@ internal class DeviceCapabilities {
     public bool hasSensors;
     public bool isCalibrated;
     public bool isEnabled;
+    public bool HasSine, HasConstant, HasSquare, HasTriangle, HasSawUp, HasSawDown, HasRamp, HasSpring,
+        HasFriction, HasDamper, HasInertia, HasCustom, HasGain, HasAutocenter, HasRumble;
+    public int EffectCount;
 }

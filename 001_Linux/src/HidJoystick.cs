@@ -33,7 +33,9 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         return this._hatCount;
     }
 
-    public override InputDeviceType GetControllerType()
+    public override InputDeviceType Device => GetControllerType();
+
+    public InputDeviceType GetControllerType()
     {
         return InputDeviceType.Joystick;
     }
@@ -485,16 +487,9 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         return true;
     }
 
-    protected override void Finalize()
+    ~HidJoystick()
     {
-        try
-        {
-            this.Dispose4(false);
-        }
-        finally
-        {
-            base.Finalize();
-        }
+        this.Dispose4(false);
     }
 
     protected override void Dispose4(bool disposing)

@@ -100,12 +100,31 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     [System.Runtime.CompilerServices.SpecialName]
     public int MotorCount()
     {
-        if (!SupportsVibration)
+        if (!SupportsVibration2())
         {
             return 0;
         }
         return 2;
     }
+
+    string IController.Name => Name();
+    string IController.name => Name();
+    string IController.SystemDeviceName => Name();
+    string IController.productName => SerialNumber();
+    string IController.manufacturerName => Manufacturer();
+    Rewired.PidVid IController.descriptiveDeviceName => ProductKey();
+    System.Guid IController.InstanceGuid => InstanceGuid();
+    System.Guid IController.deviceInstanceGuid => InstanceGuid();
+    Rewired.PidVid IController.PidVid => ProductKey();
+    int IController.ProductId => ProductId();
+    int IController.ProductVersion => int.TryParse(deviceInfo.Description, System.Globalization.NumberStyles.HexNumber, null, out int version) ? version : 0;
+    bool IController.IsBluetooth => IsConnected2();
+    bool IController.isBluetooth => IsConnected2();
+    bool IController.VibrationSupported => SupportsVibration2();
+    int IController.VibrationMotorCount => MotorCount();
+    Rewired.Controller.Extension IController.Extension => ExtensionInfo();
+    public void Refresh() => Initialize();
+    public void RemoveUpdateCallback() => Clear();
 
     public void Reset()
     {
@@ -135,7 +154,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
         return true;
     }
 
-    protected bool Release()
+    public bool Release()
     {
         if (!IsHandleValid) return true;
         int result = NativeFile.CloseFile(handle);
@@ -274,15 +293,15 @@ internal class DeviceInfo
 
     public class DeviceStrings
     {
-        public string Label;
-        public string Caption;
-        public string Tooltip;
-        public string Category;
-        public string Subcategory;
-        public string Family;
-        public string Model;
-        public string Edition;
-        public string Revision;
+        public string Abs;
+        public string Ev;
+        public string Ff;
+        public string Key;
+        public string Led;
+        public string Msc;
+        public string Rel;
+        public string Snd;
+        public string Sw;
 
         public DeviceStrings()
         {
@@ -396,6 +415,8 @@ internal class AxisRange2
     public int Flat;
     public readonly int Resolution;
     public readonly int Zero;
+
+    public bool IsRelative => HasRange;
 
     public static AxisRange2 Create(int minimum, int maximum, int fuzz, int flat, int resolution)
     {

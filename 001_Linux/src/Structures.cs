@@ -16,6 +16,11 @@ internal class AxisRange
         this.currentIndex = currentIndex;
         this.weight = weight;
     }
+
+    public int Minimum => previousIndex;
+    public int Maximum => previousCount;
+    public int Zero => currentIndex;
+    public float Timeout => weight;
 }
 
 internal class AxisRangeSettings
@@ -26,6 +31,13 @@ internal class AxisRangeSettings
     public int offset;
     public int length;
     public int capacity;
+
+    public int DefaultValue => kind;
+    public int Minimum => flags;
+    public int Maximum => count;
+    public int Fuzz => offset;
+    public int Flat => length;
+    public int Resolution => capacity;
 
     public AxisRangeSettings() { }
 
@@ -64,6 +76,13 @@ internal class InputReadState
     public int Count => settings.count;
 
     public int Length => settings.length;
+
+    public int Value => Kind;
+
+    /// <summary>
+    /// The state itself: its implicit conversions give the buffer or the settings.
+    /// </summary>
+    public static InputReadState GetPointer(InputReadState state) => state;
 
     /// <summary>
     /// A null state converts to IntPtr.Zero.
@@ -140,6 +159,8 @@ internal class OutputReport : NativeBuffer
 
     public short Code { get { return ReadShort(2); } set { Write(value, 2); } }
 
+    public short EffectId => Code;
+
     public OutputReport() : base(IoctlRequests.DeviceInfo.StructSize)
     {
     }
@@ -150,6 +171,10 @@ internal class RumbleState : OutputReport
     public ushort ProductId { set { Write(value, 18); } }
 
     public ushort VendorId { set { Write(value, 16); } }
+
+    public ushort StrongMagnitude { set { VendorId = value; } }
+
+    public ushort WeakMagnitude { set { ProductId = value; } }
 
     public RumbleState()
     {

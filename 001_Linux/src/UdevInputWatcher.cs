@@ -100,7 +100,7 @@ internal class UdevInputWatcher : IDisposable {
 
     private void QueryJoysticks(IntPtr udev) {
 
-        DeviceExclusionList.Reset();
+        SteamDeviceFilter.LoadIgnoreLists();
 
         IntPtr enumerate = IntPtr.Zero;
         List<DeviceInfo> udevJoysticks = new List<DeviceInfo>();
@@ -127,7 +127,7 @@ internal class UdevInputWatcher : IDisposable {
                     udevJoystick.Path = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "name")));
                     try { udevJoystick.VendorIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/vendor")), 16); } catch { }
                     try { udevJoystick.ProductIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/product")), 16); } catch { }
-                    if(!DeviceExclusionList.IsExcluded((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
+                    if(!SteamDeviceFilter.IsControllerAllowed((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
                         udevJoysticks.Add(udevJoystick);
 
                         // Database fields

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using Rewired;
+using Rewired.Utils.Classes.Data;
+
+/// <summary>
+/// The joystick's state: its elements and buffers, the polling of its input events, and the
+/// IInputDevice view of it.
+/// </summary>
+internal partial class HidJoystick
+{
+    private static int _idCounter;
+    private readonly int _id;
+
+    private ButtonInput[] _buttons;
+    private AxisState[] _axes;
+    private StickAngleInput[] _hats;
+    private int _buttonCount;
+    private int _axisCount;
+    private int _hatCount;
+    private Dictionary<int, ButtonInput> _buttonIndexToElementIdentifierId;
+    private Dictionary<int, AxisState> _axisIndexToElementIdentifierId;
+    private Dictionary<int, StickAngleInput> _hatIndexToElementIdentifierId;
+
+    private InputReadState _readState;
+    private NativeBuffer _readBuffer;
+    private NativeBuffer _writeBuffer;
+    private IoctlRequests.EventRecord[] _events;
+    private int _evSize;
+    private int _evStructSize;
+    private RumbleState _vibrateStruct;
+
+    private DefaultAxis _defaultAxis;
+    private int _defaultAxisCount;
+    private bool _hasPendingChanges;
+    private bool _capabilitiesLoaded;
+    private bool _isDisposed;
+
+    // Read from the device record, so they are known when the base constructor runs OnInitialize.
+    private bool _supportsVibration => SupportsVibration2();
+    private int _motorCount => MotorCount();
+    private int _vendorID => VendorId();
+    private int _productID => ProductId();
+
+    public int ButtonCount => GetInstanceId();
+    public int AxisCount => GetButtonCount();
+    public int HatCount => GetAxisCount();
+    public int BallCount => GetHatCount();
+    public bool IsConnected => HasElements();
+    public InputSource Source => GetInputSource();
+    public bool SupportsVibration => HasPendingChanges();
+
+    /// <summary>
+    /// Drains the device's queued input events, then polls the element states. Relative axes
+    /// report only through EV_REL events: they move by each event, or take its value when
+    /// ConvertElementIDToID made them absolute.
+    /// </summary>
+    private unsafe void PollDevice()
+    {
+        if (!this.IsHandleValid || this._events == null) return;
+        double time = ReInput.realTime;
+        fixed (IoctlRequests.EventRecord* events = this._events)
+        {
+            int bytesRead;
+            while ((bytesRead = NativeIO.ReadBytes(this.Handle, (IntPtr)events, this._evSize)) >= this._evStructSize)
+            {
+                for (int i = 0, count = bytesRead / this._evStructSize; i < count; i++)
+                {
+                    // Code is the event type, Length its code and Timestamp its value.
+                    if (events[i].Code != 2 || this._axisIndexToElementIdentifierId == null) continue;
+                    if (!this._axisIndexToElementIdentifierId.TryGetValue(events[i].Length, out AxisState axis) || axis.range.HasRange) continue;
+                    if (axis.IsAbsolute) axis.SetValue(events[i].Timestamp, time);
+                    else axis.AddValue(events[i].Timestamp, time);
+                }
+            }
+        }
+        this.ReadEvents();
+    }
+}

@@ -970,13 +970,13 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
         private float HatDirectionToAngle(int angle, AxisDirection direction)
         {
             if (angle < 0) return 0.0f;
-            if (direction == AxisDirection.Horizontal)
+            if (direction == AxisDirection.Vertical)
             {
                 if (angle > 27000 || angle < 9000) return 1.0f;
                 if (angle < 27000 && angle > 9000) return -1.0f;
                 return 0.0f;
             }
-            // Vertical
+            // Horizontal
             if (angle > 0 && angle < 18000) return 1.0f;
             if (angle > 18000) return -1.0f;
             return 0.0f;

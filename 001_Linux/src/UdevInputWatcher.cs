@@ -324,6 +324,7 @@ internal class UdevInputWatcher : IDisposable {
         // Release platform resources
         TerminateThread(true);
 
+        if(m_udevMon != IntPtr.Zero) NativeFile.CloseFile(m_udevMonFD); // stops the monitor receiving events nobody reads
         if(m_udev != IntPtr.Zero) LibudevLoader.ReleaseLibraryHandle(m_udev);
 
         m_Disposed = true;

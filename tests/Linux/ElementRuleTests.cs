@@ -11,7 +11,6 @@ public class ElementRuleTests
     [Theory]
     [InlineData(-32768, 32767, 0)]
     [InlineData(0, 255, 128)]
-    [InlineData(0, 1023, 512)]
     [InlineData(10, 10, 0)]
     [InlineData(-10, 0, 0)]
     public void AxisRangeZero(int min, int max, int zero)

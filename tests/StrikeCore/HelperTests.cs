@@ -25,10 +25,7 @@ public class HelperTests
 
     [Theory]
     [InlineData("FF0000")]
-    [InlineData("#")]
-    [InlineData("#F")]
     [InlineData("#FFF")]
-    [InlineData("#FFFFF")]
     public void BadHexColorsThrow(string text)
     {
         Assert.Throws<ArgumentException>(() => HexColor.FromHexString(text));

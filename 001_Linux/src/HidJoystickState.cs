@@ -57,7 +57,7 @@ internal partial class HidJoystick
     /// </summary>
     private unsafe void PollDevice()
     {
-        if (!this.IsHandleValid || this._events == null) return;
+        if (!this.IsHandleValid) return;
         double time = ReInput.realTime;
         fixed (IoctlRequests.EventRecord* events = this._events)
         {

@@ -82,25 +82,18 @@ public class DeviceRuleTests
     [Fact]
     public void MapRulesForHatsAxesAndButtons()
     {
-        Host.Bench.Plug("usb-pad");
-        try
-        {
-            using var host = new Host(KnownMap);
-            var pad = Assert.Single(host.Connected);
-            Assert.Null(pad.unknownControllerHats);
-            host.Until(() => host.Values(pad).buttonValues[4]);
+        using var pads = Host.Plugged("usb-pad");
+        using var host = new Host(KnownMap);
+        var pad = Assert.Single(host.Connected);
+        Assert.Null(pad.unknownControllerHats);
+        host.Until(() => host.Values(pad).buttonValues[4]);
 
-            var data = host.Values(pad);
-            // Hat up: vertical +1, horizontal 0, nothing on the negative half, -1 inverted; button 0 pulls its axis negative.
-            Assert.Equal(new[] { 1f, 0f, 0f, -1f, -1f, 0f }, data.axisValues);
-            // Axes to buttons by pole and dead zone; an 8-way Up-right takes up, a 4-way one does not;
-            // combinations need all their buttons, and button 7 held blocks button 0's copy.
-            Assert.Equal(new[] { true, false, false, true, true, true, false, false, true, false, false }, data.buttonValues);
-        }
-        finally
-        {
-            Host.Bench.Unplug("usb-pad");
-        }
+        var data = host.Values(pad);
+        // Hat up: vertical +1, horizontal 0, nothing on the negative half, -1 inverted; button 0 pulls its axis negative.
+        Assert.Equal(new[] { 1f, 0f, 0f, -1f, -1f, 0f }, data.axisValues);
+        // Axes to buttons by pole and dead zone; an 8-way Up-right takes up, a 4-way one does not;
+        // combinations need all their buttons, and button 7 held blocks button 0's copy.
+        Assert.Equal(new[] { true, false, false, true, true, true, false, false, true, false, false }, data.buttonValues);
     }
 
     [Fact]

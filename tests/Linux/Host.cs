@@ -47,6 +47,21 @@ internal sealed class Host : IDisposable
 
     public static JoystickBench Bench => LinuxCollection.Bench.Value;
 
+    /// <summary>Plugs the pads in; disposing the result unplugs them, last first.</summary>
+    public static IDisposable Plugged(params string[] pads)
+    {
+        foreach (string pad in pads) Bench.Plug(pad);
+        return new Unplug(pads);
+    }
+
+    private sealed class Unplug(string[] pads) : IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (string pad in pads.Reverse()) Bench.Unplug(pad);
+        }
+    }
+
     public BridgedController this[string name] => Connected.Last(c => c.productName == name);
 
     public void Frames(int count)

@@ -26,55 +26,41 @@ public class JobTests
     [Fact]
     public void L2_DiscoveryRegistersThePadWithItsCountsNamesAndIds()
     {
-        Host.Bench.Plug("usb-pad");
-        try
-        {
-            using var host = new Host();
-            var pad = Assert.Single(host.Connected);
-            Assert.Equal(Usb, pad.productName);
-            Assert.Equal((3, 8, 1), (pad.hardwareAxisCount, pad.hardwareButtonCount, pad.hardwareHatCount));
-            Assert.Equal((3, 8 + 8), (pad.axisCount, pad.buttonCount));
-            Assert.Equal(new PidVid(0x0001, 0x1209), pad.hw_pidVid);
-            Assert.False(pad.hw_isBluetoothDevice);
-            Assert.True(pad.hw_supportsVibration);
-            Assert.Equal(2, pad.hw_localVibrationMotorCount);
-            Assert.Equal((0, 0), (pad.sourceJoystick.rewiredId, pad.sourceJoystick.inputManagerId));
-            Assert.NotEqual(Guid.Empty, pad.hw_deviceGuid);
-            Assert.Equal(2, pad.unknownControllerHats.Length);
-        }
-        finally
-        {
-            Host.Bench.Unplug("usb-pad");
-        }
+        using var pads = Host.Plugged("usb-pad");
+        using var host = new Host();
+        var pad = Assert.Single(host.Connected);
+        Assert.Equal(Usb, pad.productName);
+        Assert.Equal((3, 8, 1), (pad.hardwareAxisCount, pad.hardwareButtonCount, pad.hardwareHatCount));
+        Assert.Equal((3, 8 + 8), (pad.axisCount, pad.buttonCount));
+        Assert.Equal(new PidVid(0x0001, 0x1209), pad.hw_pidVid);
+        Assert.False(pad.hw_isBluetoothDevice);
+        Assert.True(pad.hw_supportsVibration);
+        Assert.Equal(2, pad.hw_localVibrationMotorCount);
+        Assert.Equal((0, 0), (pad.sourceJoystick.rewiredId, pad.sourceJoystick.inputManagerId));
+        Assert.NotEqual(Guid.Empty, pad.hw_deviceGuid);
+        Assert.Equal(2, pad.unknownControllerHats.Length);
     }
 
     [Fact]
     public void L3_UpdateFillsValuesThroughTheGenericMap()
     {
-        Host.Bench.Plug("usb-pad");
-        try
-        {
-            using var host = new Host();
-            var pad = host[Usb];
-            // Hats report after their first second.
-            host.Until(() => Host.Pressed(host.Values(pad)).Contains(8));
+        using var pads = Host.Plugged("usb-pad");
+        using var host = new Host();
+        var pad = host[Usb];
+        // Hats report after their first second.
+        host.Until(() => Host.Pressed(host.Values(pad)).Contains(8));
 
-            var data = host.Values(pad);
-            Assert.Equal(new[] { 1f, 0f, -1f }, data.axisValues);
-            // Buttons 0 and 7 are held; 8 is the hat's Up.
-            Assert.Equal(new[] { 0, 7, 8 }, Host.Pressed(data));
-            Assert.True(data.hasReceivedInput);
-        }
-        finally
-        {
-            Host.Bench.Unplug("usb-pad");
-        }
+        var data = host.Values(pad);
+        Assert.Equal(new[] { 1f, 0f, -1f }, data.axisValues);
+        // Buttons 0 and 7 are held; 8 is the hat's Up.
+        Assert.Equal(new[] { 0, 7, 8 }, Host.Pressed(data));
+        Assert.True(data.hasReceivedInput);
     }
 
     [Fact]
     public void L4_HotPlugRaisesEventsAndAReturningPadKeepsItsIds()
     {
-        Host.Bench.Plug("usb-pad");
+        using var pads = Host.Plugged("usb-pad");
         using var host = new Host();
         try
         {
@@ -97,41 +83,32 @@ public class JobTests
         finally
         {
             Host.Bench.Unplug("bt-pad");
-            Host.Bench.Unplug("usb-pad");
         }
     }
 
     [Fact]
     public void L5_VibrationUploadsARumbleEffectAndPlaysIt()
     {
-        Host.Bench.Plug("usb-pad");
-        try
-        {
-            using var host = new Host();
-            var pad = host[Usb].sourceJoystick;
+        using var pads = Host.Plugged("usb-pad");
+        using var host = new Host();
+        var pad = host[Usb].sourceJoystick;
 
-            pad.SetVibration(1f, 0);
-            pad.SetVibration(0.5f, 1);
-            host.Frames(1);
-            var rumble = JoystickBench.LastRumble();
-            Assert.True(rumble.effectId >= 0);
-            Assert.Equal((65535, 32767, 1), (rumble.strong, rumble.weak, rumble.played));
+        pad.SetVibration(1f, 0);
+        pad.SetVibration(0.5f, 1);
+        host.Frames(1);
+        var rumble = JoystickBench.LastRumble();
+        Assert.True(rumble.effectId >= 0);
+        Assert.Equal((65535, 32767, 1), (rumble.strong, rumble.weak, rumble.played));
 
-            pad.StopVibration();
-            host.Frames(1);
-            Assert.Equal((rumble.effectId, 0, 0), (JoystickBench.LastRumble().effectId, JoystickBench.LastRumble().strong, JoystickBench.LastRumble().weak));
-        }
-        finally
-        {
-            Host.Bench.Unplug("usb-pad");
-        }
+        pad.StopVibration();
+        host.Frames(1);
+        Assert.Equal((rumble.effectId, 0, 0), (JoystickBench.LastRumble().effectId, JoystickBench.LastRumble().strong, JoystickBench.LastRumble().weak));
     }
 
     [Fact]
     public void L6_SteamListsLeaveDevicesOut()
     {
-        Host.Bench.Plug("usb-pad");
-        Host.Bench.Plug("bt-pad");
+        using var pads = Host.Plugged("usb-pad", "bt-pad");
         try
         {
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES", "0x1209/0x0002");
@@ -146,50 +123,39 @@ public class JobTests
         {
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES", null);
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES_EXCEPT", null);
-            Host.Bench.Unplug("bt-pad");
-            Host.Bench.Unplug("usb-pad");
         }
     }
 
     [Fact]
     public void L7_ElementIdentifierListsPadsAndSwitchesWithPlusAndMinus()
     {
-        Host.Bench.Plug("usb-pad");
-        Host.Bench.Plug("bt-pad");
-        try
+        using var pads = Host.Plugged("usb-pad", "bt-pad");
+        using var host = new Host();
+        var tool = host.Initializer.CreateElementIdentifierTool();
+        var text = new GUIText();
+        tool.Initialize(text);
+        tool.Start();
+
+        string Press(KeyCode key)
         {
-            using var host = new Host();
-            var tool = host.Initializer.CreateElementIdentifierTool();
-            var text = new GUIText();
-            tool.Initialize(text);
-            tool.Start();
-
-            string Press(KeyCode key)
-            {
-                ReInput.controllers.Keyboard.SetKeyDown(key, true);
-                tool.Update();
-                ReInput.controllers.Keyboard.SetKeyDown(key, false);
-                return text.text;
-            }
-
+            ReInput.controllers.Keyboard.SetKeyDown(key, true);
             tool.Update();
-            Assert.Contains($"2 connected devices:\n{Usb}\n{Bluetooth}\n", text.text);
-            Assert.Contains($"Current Device 0: \"{Usb}\"", text.text);
-            Assert.Contains("Identifier = VID_1209&PID_0001\n", text.text);
-            Assert.Contains("Axis Count = 3\nButton Count = 8\nHat Count = 1\n", text.text);
-            Assert.Contains("Axis 0 = 1 (255)\n", text.text);
-            Assert.Contains("Buttons  = 0, 7\n", text.text);
+            ReInput.controllers.Keyboard.SetKeyDown(key, false);
+            return text.text;
+        }
 
-            Assert.Contains($"Current Device 1: \"{Bluetooth}\"", Press(KeyCode.Plus));
-            Assert.Contains("Is Bluetooth Device = True\n", text.text);
-            Assert.Contains($"Current Device 0: \"{Usb}\"", Press(KeyCode.KeypadPlus));
-            Assert.Contains($"Current Device 1: \"{Bluetooth}\"", Press(KeyCode.Minus));
-            tool.OnDestroy();
-        }
-        finally
-        {
-            Host.Bench.Unplug("bt-pad");
-            Host.Bench.Unplug("usb-pad");
-        }
+        tool.Update();
+        Assert.Contains($"2 connected devices:\n{Usb}\n{Bluetooth}\n", text.text);
+        Assert.Contains($"Current Device 0: \"{Usb}\"", text.text);
+        Assert.Contains("Identifier = VID_1209&PID_0001\n", text.text);
+        Assert.Contains("Axis Count = 3\nButton Count = 8\nHat Count = 1\n", text.text);
+        Assert.Contains("Axis 0 = 1 (255)\n", text.text);
+        Assert.Contains("Buttons  = 0, 7\n", text.text);
+
+        Assert.Contains($"Current Device 1: \"{Bluetooth}\"", Press(KeyCode.Plus));
+        Assert.Contains("Is Bluetooth Device = True\n", text.text);
+        Assert.Contains($"Current Device 0: \"{Usb}\"", Press(KeyCode.KeypadPlus));
+        Assert.Contains($"Current Device 1: \"{Bluetooth}\"", Press(KeyCode.Minus));
+        tool.OnDestroy();
     }
 }

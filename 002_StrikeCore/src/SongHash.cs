@@ -62,6 +62,6 @@ public unsafe partial struct SongHash : IEquatable<SongHash>
 
 	public override bool Equals(object obj)
 	{
-		return base.Equals(obj);
+		return obj is SongHash other && Equals(other);
 	}
 }

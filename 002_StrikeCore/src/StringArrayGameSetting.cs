@@ -19,17 +19,17 @@ public class StringArrayGameSetting : ArrayGameSetting<string>
         try
         {
             List<string> list = [];
-            // Keys are sorted by numeric suffix so values load in index order, and a suffix that
-            // doesn't parse sorts as 0. ToArray takes a snapshot because the loop deletes and
-            // writes keys in the same section.
-            foreach (string key in parser.GetKeys(section).OrderBy(s => uint.TryParse(s.Substring(name.Length), out uint result) ? result : 0).ToArray())
+            // The array's own keys are sorted by numeric suffix so values load in index order, and a
+            // suffix that doesn't parse sorts as 0. ToArray takes a snapshot because the loop deletes
+            // and writes keys in the same section.
+            foreach (string key in parser.GetKeys(section).Where(s => s.StartsWith(name)).OrderBy(s => uint.TryParse(s.Substring(name.Length), out uint result) ? result : 0).ToArray())
             {
                 if (key.StartsWith(name))
                 {
-                    int index = list.Count;
-                    list.Add(parser.ReadValue(section, key, ""));
                     if (int.TryParse(key.Substring(name.Length), out int oldIndex))
                     {
+                        int index = list.Count;
+                        list.Add(parser.ReadValue(section, key, ""));
                         // Gaps in numbering are closed up as values load, so keys 0, 2, 5 are
                         // rewritten as 0, 1, 2.
                         if (oldIndex != index)

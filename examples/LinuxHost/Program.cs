@@ -78,14 +78,18 @@ bench.Plug("bt-pad");
 Frames(10);
 PrintValues();
 
-Console.WriteLine("vibrating the USB pad");
-var usbPad = controllers.First(controller => !controller.hw_isBluetoothDevice).sourceJoystick;
-usbPad.SetVibration(1f, 0);
-usbPad.SetVibration(0.5f, 1);
-Frames(1);
-Console.WriteLine("stopping it");
-usbPad.StopVibration();
-Frames(1);
+// The USB pad is the one that can vibrate; a device filter may have left it out.
+var usbPad = controllers.FirstOrDefault(controller => controller.hw_supportsVibration)?.sourceJoystick;
+if (usbPad != null)
+{
+    Console.WriteLine("vibrating the USB pad");
+    usbPad.SetVibration(1f, 0);
+    usbPad.SetVibration(0.5f, 1);
+    Frames(1);
+    Console.WriteLine("stopping it");
+    usbPad.StopVibration();
+    Frames(1);
+}
 
 Console.WriteLine("element identifier, + pressed once:");
 var tool = initializer.CreateElementIdentifierTool();

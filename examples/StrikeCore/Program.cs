@@ -32,8 +32,12 @@ highway.playbackSpeed.Increment();
 Console.WriteLine($"changed: note_speed={profile.noteSpeed.CurrentValue} modifiers={profile.noteModifier} playback_speed={highway.playbackSpeed.CurrentValue}");
 
 Settings.Commit();
-Console.WriteLine($"--- {args[0]}");
-Console.WriteLine(File.ReadAllText(args[0]));
+// The library skips writing when the file can't be written, e.g. when its folder doesn't exist.
+if (File.Exists(args[0]))
+{
+    Console.WriteLine($"--- {args[0]}");
+    Console.WriteLine(File.ReadAllText(args[0]));
+}
 
 // Log's format thread never stops, as in the game: give it a moment, then end the process.
 Thread.Sleep(100);

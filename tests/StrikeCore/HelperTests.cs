@@ -63,16 +63,22 @@ public class HelperTests
     public void S11_SongHashComparesChecksums()
     {
         byte[] chart = { 1, 2, 3, 4 };
-        SongHash a = default, b = default, c = default;
+        SongHash a = default, b = default, c = default, lastByte = default;
         a.ComputeHash(chart);
         b.SetData(MD5.HashData(chart));
         c.ComputeHash(new byte[] { 1, 2, 3, 5 });
+        byte[] changed = MD5.HashData(chart);
+        changed[15] ^= 1;
+        lastByte.SetData(changed);
 
         Assert.True(a == b);
         Assert.False(a != b);
         Assert.True(a.Equals(b));
         Assert.Equal(a.GetHashCode(), b.GetHashCode());
         Assert.True(a != c);
+        Assert.True(a.Equals((object)b));
+        Assert.False(a.Equals((object)lastByte));
+        Assert.False(a.Equals(chart));
         Assert.Equal(MD5.HashData(chart), a.ToArray());
 
         var output = new byte[18];

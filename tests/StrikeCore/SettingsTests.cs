@@ -136,12 +136,13 @@ public class SettingsTests
     public void S5_ColorStringAndArraySettingsUseTheirFileForms()
     {
         string file = NewFile(out string path,
-            "[look]\ntint = #0A0B0C\nbroken = red\n[items]\nitems0 = a\nitems2 = b\nitems7 = c\n");
+            "[look]\ntint = #0A0B0C\nbroken = red\n[items]\ncap = 1\nitemsX = junk\nitems0 = a\nitems2 = b\nitems7 = c\n");
         var section = Settings.RegisterSection(file, "look");
         var tint = new ColorGameSetting(section, "tint", DefaultColors.RED);
         var broken = new ColorGameSetting(section, "broken", DefaultColors.GREEN);
         var title = new StringGameSetting(section, "title", "<color=red>Hi</color>");
         var items = new StringArrayGameSetting(Settings.RegisterSection(file, "items"), "items", new string[0]);
+        var cap = new GameSetting(Settings.RegisterSection(file, "items"), "cap", 5, 0, 10, 1);
         var missing = new StringArrayGameSetting(Settings.RegisterSection(file, "empty"), "list", new[] { "x" });
 
         Settings.Load(file);
@@ -151,12 +152,14 @@ public class SettingsTests
         Assert.Equal("<color=#ff0000>Hi</color>", title.CurrentValueDisplay);
         Assert.Equal("Hi", title.CurrentValueNoTags);
         Assert.Equal(new[] { "a", "b", "c" }, items.CurrentValue);
+        Assert.Equal(1, cap.CurrentValue);
         Assert.Equal(new[] { "x" }, missing.CurrentValue);
 
         string text = File.ReadAllText(path);
         Assert.Contains("items1 = b", text);
         Assert.Contains("items2 = c", text);
         Assert.DoesNotContain("items7", text);
+        Assert.DoesNotContain("itemsX", text);
         Assert.Contains("list0 = ", text);
 
         tint.CurrentValue = new HexColor(255, 1, 171);

@@ -24,26 +24,23 @@ public class StringArrayGameSetting : ArrayGameSetting<string>
             // and writes keys in the same section.
             foreach (string key in parser.GetKeys(section).Where(s => s.StartsWith(name)).OrderBy(s => uint.TryParse(s.Substring(name.Length), out uint result) ? result : 0).ToArray())
             {
-                if (key.StartsWith(name))
+                if (int.TryParse(key.Substring(name.Length), out int oldIndex))
                 {
-                    if (int.TryParse(key.Substring(name.Length), out int oldIndex))
+                    int index = list.Count;
+                    list.Add(parser.ReadValue(section, key, ""));
+                    // Gaps in numbering are closed up as values load, so keys 0, 2, 5 are
+                    // rewritten as 0, 1, 2.
+                    if (oldIndex != index)
                     {
-                        int index = list.Count;
-                        list.Add(parser.ReadValue(section, key, ""));
-                        // Gaps in numbering are closed up as values load, so keys 0, 2, 5 are
-                        // rewritten as 0, 1, 2.
-                        if (oldIndex != index)
-                        {
-                            // Reindex
-                            parser.KeyDelete(section, key);
-                            parser.WriteValue(section, Name + index, list[index]);
-                        }
-                    }
-                    else
-                    {
-                        // Remove invalid key
+                        // Reindex
                         parser.KeyDelete(section, key);
+                        parser.WriteValue(section, Name + index, list[index]);
                     }
+                }
+                else
+                {
+                    // Remove invalid key
+                    parser.KeyDelete(section, key);
                 }
             }
             CurrentValue = list.ToArray();

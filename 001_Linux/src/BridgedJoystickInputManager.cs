@@ -356,6 +356,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
 
                 newJoystick.CopyStateFrom(oldJoystick);
                 _joystickInfoStore.Register(newJoystick);
+                break;
             }
         }
     }

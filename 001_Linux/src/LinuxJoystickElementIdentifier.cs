@@ -190,6 +190,9 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
     public void OnDestroy()
     {
         if(deviceInfo != null) ((IController)deviceInfo).RemoveUpdateCallback();
+        if(!isStarted) return;
+        Rewired.ReInput.primaryInputManager.SystemDeviceConnectedEvent -= OnDeviceConnectedEvent;
+        Rewired.ReInput.primaryInputManager.SystemDeviceDisconnectedEvent -= OnDeviceDisconnectedEvent;
     }
 
     #endregion
@@ -225,6 +228,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
     private void Reset()
     {
         deviceId = 0;
+        if(deviceInfo != null) ((IController)deviceInfo).RemoveUpdateCallback();
         deviceInfo = null;
         monitoredDeviceId = Guid.Empty;
         joysticks = null;

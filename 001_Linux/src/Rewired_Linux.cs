@@ -436,8 +436,6 @@ internal class AxisRange2
     private AxisRange2(int minimum, int maximum, int fuzz, int flat, int resolution)
     {
         HasRange = true;
-        Minimum = minimum;
-        Maximum = maximum;
         Fuzz = fuzz;
         Flat = flat;
         Resolution = resolution;
@@ -446,9 +444,11 @@ internal class AxisRange2
             minimum = -32768;
             maximum = 32767;
         }
+        Minimum = minimum;
+        Maximum = maximum;
         if (minimum < 0 && maximum > 0)
         {
-            Zero = maximum + 1 + minimum;
+            Zero = maximum + 1 + minimum >> 1;
         }
         else if (minimum < maximum && maximum > 0)
         {

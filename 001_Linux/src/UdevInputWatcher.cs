@@ -326,6 +326,8 @@ internal class UdevInputWatcher : IDisposable {
 
         if(m_udevMon != IntPtr.Zero) NativeFile.CloseFile(m_udevMonFD); // stops the monitor receiving events nobody reads
         if(m_udev != IntPtr.Zero) LibudevLoader.ReleaseLibraryHandle(m_udev);
+        if(m_buffer != null) m_buffer.Dispose();
+        if(m_timeout != null) m_timeout.Dispose();
 
         m_Disposed = true;
     }

@@ -10,6 +10,7 @@ public class ElementRuleTests
 
     [Theory]
     [InlineData(-32768, 32767, 0)]
+    [InlineData(-1, 1, 0)]
     [InlineData(0, 255, 128)]
     [InlineData(10, 10, 0)]
     [InlineData(-10, 0, 0)]
@@ -31,6 +32,9 @@ public class ElementRuleTests
         Assert.Equal(0f, axis.Value2);
         axis.SetValue(64, 0);
         Assert.Equal(-0.498f, axis.Value2, 3);
+
+        // A range whose minimum is not below its maximum is read as the full 16-bit range.
+        Assert.Equal(1f, AxisState.CreateFromSettings(2, Abs(32767, 10, 10)).Value2);
 
         var relative = AxisState.Create(0);
         relative.AddValue(5, 0);

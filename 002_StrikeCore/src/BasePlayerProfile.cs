@@ -335,7 +335,7 @@ namespace StrikeCore
 			}
 			
 
-			if ((modifier & Modifier.PrecisionMode) != 0)
+			if ((modifier & (Modifier.PrecisionMode | Modifier.DrunkMode)) != 0)
 			{
 				return Modifier.PrecisionMode | Modifier.DrunkMode;
 			}

@@ -367,6 +367,7 @@ namespace StrikeCore {
             drumNoteAnimKick.WriteBinary(writer);
             drumNoteAnimKickSpPhrase.WriteBinary(writer);
             drumNoteAnimKickSpPhraseActive.WriteBinary(writer);
+            drumsNoteKickOverlaySpPhrase.WriteBinary(writer);
             drumNoteAnimKickSpActive.WriteBinary(writer);
 
             drumStrikerCoverRed.WriteBinary(writer);
@@ -544,6 +545,7 @@ namespace StrikeCore {
             drumNoteAnimKick.ReadBinary(reader);
             drumNoteAnimKickSpPhrase.ReadBinary(reader);
             drumNoteAnimKickSpPhraseActive.ReadBinary(reader);
+            drumsNoteKickOverlaySpPhrase.ReadBinary(reader);
             drumNoteAnimKickSpActive.ReadBinary(reader);
 
             drumStrikerCoverRed.ReadBinary(reader);

@@ -72,13 +72,8 @@ namespace StrikeCore
 
         public static void RegisterSetting(SectionKey section, IGameSetting setting)
         {
-            if (!gameSettings.ContainsKey(section))
-            {
-                gameSettings[section] = new ConcurrentBag<IGameSetting>();
-            }
-
             // No duplicate check: a setting registered twice is read and written twice.
-            gameSettings[section].Add(setting);
+            gameSettings.GetOrAdd(section, _ => new ConcurrentBag<IGameSetting>()).Add(setting);
         }
 
         /// <summary>
@@ -173,10 +168,7 @@ namespace StrikeCore
             // A fresh key is looked up, so SectionKey must compare by file and section name for an
             // existing bag to be found.
             SectionKey sectionObj = new SectionKey(fileName, section);
-            if (!gameSettings.ContainsKey(sectionObj))
-            {
-                gameSettings[sectionObj] = new ConcurrentBag<IGameSetting>();
-            }
+            gameSettings.GetOrAdd(sectionObj, _ => new ConcurrentBag<IGameSetting>());
 
             return sectionObj;
         }
@@ -238,9 +230,12 @@ namespace StrikeCore
         }
         public static void RenameSection(SectionKey oldSection, SectionKey newSection)
         {
-            //we just remove and re-add it, as it's the same section file open manually.
+            //we just remove and re-add it, as it's the same section file open manually. Settings
+            //already registered under the new name stay, and the old section's join them.
             gameSettings.TryRemove(oldSection, out var bag);
-            gameSettings.TryAdd(newSection, bag);
+            var target = gameSettings.GetOrAdd(newSection, _ => new ConcurrentBag<IGameSetting>());
+            if (bag != null)
+                foreach (var setting in bag) target.Add(setting);
             
             // Only the new section's file is opened, so both keys must name the same file for the
             // old section to be deleted from disk.

@@ -24,7 +24,7 @@ public class StringArrayGameSetting : ArrayGameSetting<string>
             // and writes keys in the same section.
             foreach (string key in parser.GetKeys(section).Where(s => s.StartsWith(name)).OrderBy(s => uint.TryParse(s.Substring(name.Length), out uint result) ? result : 0).ToArray())
             {
-                if (int.TryParse(key.Substring(name.Length), out int oldIndex))
+                if (uint.TryParse(key.Substring(name.Length), out uint oldIndex))
                 {
                     int index = list.Count;
                     list.Add(parser.ReadValue(section, key, ""));

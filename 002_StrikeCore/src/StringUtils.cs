@@ -108,6 +108,9 @@ public static class StringUtils
         {
             int colourStart = start + colorTagStartLength;
             int tagEndIndex = input.IndexOf('>', start);
+            // An opener with no closing bracket is left as it is, with the rest of the text.
+            if (tagEndIndex == -1)
+                break;
             int colourNameLength = tagEndIndex - colourStart;
 
             // Colour values may contain quotation marks

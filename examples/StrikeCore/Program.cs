@@ -2,7 +2,6 @@
 // settings, loads, changes a few values, commits, and prints what the file holds.
 using System;
 using System.IO;
-using System.Threading;
 using Cysharp.Text;
 using StrikeCore;
 using StrikeCore.Logging;
@@ -39,9 +38,6 @@ if (File.Exists(args[0]))
     Console.WriteLine(File.ReadAllText(args[0]));
 }
 
-// Log's format thread never stops, as in the game: give it a moment, then end the process.
-Thread.Sleep(100);
-Environment.Exit(0);
 return 0;
 
 class ConsoleLogProvider : ILogProvider

@@ -40,6 +40,7 @@ public class HelperTests
     [InlineData("<color=Red>x", true, "<color=Red>x")]
     [InlineData("<color=#123456>x<color=navy>y", true, "<color=#123456>x<color=#000080>y")]
     [InlineData("<b>plain</b>", true, "<b>plain</b>")]
+    [InlineData("<color=red>x<color=blue", true, "<color=#ff0000>x<color=blue")]
     public void TagStrippingAndColorNames(string input, bool replaceNames, string expected)
     {
         Assert.Equal(expected, replaceNames ? StringUtils.ReplaceColorNames(input) : StringUtils.StripTags(input));

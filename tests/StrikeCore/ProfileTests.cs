@@ -79,6 +79,14 @@ public class ProfileTests
         profile.ToggleModifier(Modifier.AllStrums);
         profile.ToggleModifier(Modifier.AllOpens);
         Assert.True(profile.HasModifier(Modifier.AllStrums | Modifier.AllOpens));
+
+        // DrunkMode clears PrecisionMode, and toggles off again.
+        profile.ToggleModifier(Modifier.PrecisionMode);
+        profile.ToggleModifier(Modifier.DrunkMode);
+        Assert.True(profile.HasModifier(Modifier.DrunkMode));
+        Assert.False(profile.HasModifier(Modifier.PrecisionMode));
+        profile.ToggleModifier(Modifier.DrunkMode);
+        Assert.False(profile.HasModifier(Modifier.DrunkMode));
     }
 
     [Fact]

@@ -136,7 +136,7 @@ public class SettingsTests
     public void S5_ColorStringAndArraySettingsUseTheirFileForms()
     {
         string file = NewFile(out string path,
-            "[look]\ntint = #0A0B0C\nbroken = red\n[items]\ncap = 1\nitemsX = junk\nitems0 = a\nitems2 = b\nitems7 = c\n");
+            "[look]\ntint = #0A0B0C\nbroken = red\n[items]\ncap = 1\nitemsX = junk\nitems-1 = x\nitems0 = a\nitems2 = b\nitems7 = c\n");
         var section = Settings.RegisterSection(file, "look");
         var tint = new ColorGameSetting(section, "tint", DefaultColors.RED);
         var broken = new ColorGameSetting(section, "broken", DefaultColors.GREEN);
@@ -160,6 +160,7 @@ public class SettingsTests
         Assert.Contains("items2 = c", text);
         Assert.DoesNotContain("items7", text);
         Assert.DoesNotContain("itemsX", text);
+        Assert.DoesNotContain("items-1", text);
         Assert.Contains("list0 = ", text);
 
         tint.CurrentValue = new HexColor(255, 1, 171);

@@ -89,10 +89,14 @@ public static class Log
     private static void SetupThread()
     {
         isThreadRunning = true;
+        // A background thread, so it does not keep the process alive; ProcessExit flushes what
+        // is still queued.
         formatThread = new Thread(FormatThread)
         {
-            Name = "Log Format Thread"
+            Name = "Log Format Thread",
+            IsBackground = true
         };
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => FlushWrites();
         formatThread.Start();
     }
 
@@ -155,13 +159,17 @@ public static class Log
 
     public static void AddLogProvider(ILogFilter filter, ILogFormatter formatter, ILogProvider provider)
     {
-        // Groups are applied in the order they were added.
-        LogProviders.Add(new LogHandlerGroup
+        // Groups are applied in the order they were added. The queue lock keeps a flush from
+        // enumerating the list while it changes.
+        lock (queue)
         {
-            filter = filter,
-            formatter = formatter,
-            provider = provider
-        });
+            LogProviders.Add(new LogHandlerGroup
+            {
+                filter = filter,
+                formatter = formatter,
+                provider = provider
+            });
+        }
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -38,22 +38,22 @@ internal static class LibudevLoader {
         Rewired.Logger.Log("Libudev was not found! This is a required dependency.");
     }
 
-    public static void ReleaseLibraryHandle(IntPtr device) {
+    public static void ReleaseContext(IntPtr udev) {
         switch(variant) {
             case LibudevVariant.Default:
-                LibUdevSoInterop.ReleaseContext(device);
+                LibUdevSoInterop.ReleaseContext(udev);
                 break;
             case LibudevVariant.Zero:
-                UdevNative.ReleaseUdev(device);
+                UdevNative.ReleaseUdev(udev);
                 break;
             case LibudevVariant.One:
-                LibUdevInterop.ReleaseContext(device);
+                LibUdevInterop.ReleaseContext(udev);
                 break;
         }
 
     }
 
-    public static IntPtr GetLibraryHandle() {
+    public static IntPtr CreateContext() {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.CreateContext();
@@ -66,150 +66,150 @@ internal static class LibudevLoader {
         return IntPtr.Zero;
     }
 
-    public static void UnloadLibrary(IntPtr monitor) {
+    public static void ReleaseEnumerator(IntPtr enumerate) {
         switch(variant) {
             case LibudevVariant.Default:
-                LibUdevSoInterop.ReleaseEnumerator(monitor);
+                LibUdevSoInterop.ReleaseEnumerator(enumerate);
                 break;
             case LibudevVariant.Zero:
-                UdevNative.ReleaseEnumerator(monitor);
+                UdevNative.ReleaseEnumerator(enumerate);
                 break;
             case LibudevVariant.One:
-                LibUdevInterop.ReleaseEnumerator(monitor);
+                LibUdevInterop.ReleaseEnumerator(enumerate);
                 break;
         }
 
     }
 
-    public static IntPtr GetDeviceParent(IntPtr monitor) {
+    public static IntPtr CreateEnumerator(IntPtr udev) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.CreateEnumerator(monitor);
+                return LibUdevSoInterop.CreateEnumerator(udev);
             case LibudevVariant.Zero:
-                return UdevNative.CreateEnumerator(monitor);
+                return UdevNative.CreateEnumerator(udev);
             case LibudevVariant.One:
-                return LibUdevInterop.CreateEnumerator(monitor);
+                return LibUdevInterop.CreateEnumerator(udev);
         }
 
         return IntPtr.Zero;
     }
 
-    public static int SetDeviceProperty(IntPtr device, string propertyName) {
+    public static int AddSubsystemMatch(IntPtr enumerate, string subsystem) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.AddSubsystemMatch(device, propertyName);
+                return LibUdevSoInterop.AddSubsystemMatch(enumerate, subsystem);
             case LibudevVariant.Zero:
-                return UdevNative.AddSubsystemMatch(device, propertyName);
+                return UdevNative.AddSubsystemMatch(enumerate, subsystem);
             case LibudevVariant.One:
-                return LibUdevInterop.AddSubsystemMatch(device, propertyName);
+                return LibUdevInterop.AddSubsystemMatch(enumerate, subsystem);
         }
 
         return -1;
     }
 
-    public static int SetSysattrValue(IntPtr device, string propertyName) {
+    public static int AddSysnameMatch(IntPtr enumerate, string sysname) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.AddSysnameMatch(device, propertyName);
+                return LibUdevSoInterop.AddSysnameMatch(enumerate, sysname);
             case LibudevVariant.Zero:
-                return UdevNative.AddSysnameMatch(device, propertyName);
+                return UdevNative.AddSysnameMatch(enumerate, sysname);
             case LibudevVariant.One:
-                return LibUdevInterop.AddSysnameMatch(device, propertyName);
+                return LibUdevInterop.AddSysnameMatch(enumerate, sysname);
         }
 
         return -1;
     }
 
-    public static int GetDeviceNumber(IntPtr enumerator) {
+    public static int ScanDevices(IntPtr enumerate) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.ScanDevices(enumerator);
+                return LibUdevSoInterop.ScanDevices(enumerate);
             case LibudevVariant.Zero:
-                return UdevNative.ScanDevices(enumerator);
+                return UdevNative.ScanDevices(enumerate);
             case LibudevVariant.One:
-                return LibUdevInterop.ScanDevices(enumerator);
+                return LibUdevInterop.ScanDevices(enumerate);
         }
 
         return -1;
     }
 
-    public static IntPtr GetDeviceNode(IntPtr enumerator) {
+    public static IntPtr GetListEntries(IntPtr enumerate) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.GetListEntries(enumerator);
+                return LibUdevSoInterop.GetListEntries(enumerate);
             case LibudevVariant.Zero:
-                return UdevNative.GetListEntry(enumerator);
+                return UdevNative.GetListEntry(enumerate);
             case LibudevVariant.One:
-                return LibUdevInterop.GetListEntries(enumerator);
+                return LibUdevInterop.GetListEntries(enumerate);
         }
 
         return IntPtr.Zero;
     }
 
-    public static void CloseEnumerator(IntPtr list_entry) {
+    public static void ReleaseDevice(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
-                LibUdevSoInterop.ReleaseDevice(list_entry);
+                LibUdevSoInterop.ReleaseDevice(device);
                 break;
             case LibudevVariant.Zero:
-                UdevNative.ReleaseDevice(list_entry);
+                UdevNative.ReleaseDevice(device);
                 break;
             case LibudevVariant.One:
-                LibUdevInterop.ReleaseDevice(list_entry);
+                LibUdevInterop.ReleaseDevice(device);
                 break;
         }
 
     }
 
-    public static IntPtr GetDeviceByName(IntPtr list_entry, string name) {
+    public static IntPtr DeviceFromSyspath(IntPtr udev, string syspath) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.DeviceFromSyspath(list_entry, name);
+                return LibUdevSoInterop.DeviceFromSyspath(udev, syspath);
             case LibudevVariant.Zero:
-                return UdevNative.DeviceFromSyspath(list_entry, name);
+                return UdevNative.DeviceFromSyspath(udev, syspath);
             case LibudevVariant.One:
-                return LibUdevInterop.DeviceFromSyspath(list_entry, name);
-        }
-
-        return IntPtr.Zero;
-    }
-
-    public static IntPtr GetNextDevice(IntPtr list_entry) {
-        switch(variant) {
-            case LibudevVariant.Default:
-                return LibUdevSoInterop.GetParentDevice(list_entry);
-            case LibudevVariant.Zero:
-                return UdevNative.GetParentDevice(list_entry);
-            case LibudevVariant.One:
-                return LibUdevInterop.GetParentDevice(list_entry);
+                return LibUdevInterop.DeviceFromSyspath(udev, syspath);
         }
 
         return IntPtr.Zero;
     }
 
-    public static IntPtr FindDevice(IntPtr enumerate, string subsystem, string deviceType) {
-        return FindDeviceCore(enumerate, subsystem, deviceType);
+    public static IntPtr GetParentDevice(IntPtr device) {
+        switch(variant) {
+            case LibudevVariant.Default:
+                return LibUdevSoInterop.GetParentDevice(device);
+            case LibudevVariant.Zero:
+                return UdevNative.GetParentDevice(device);
+            case LibudevVariant.One:
+                return LibUdevInterop.GetParentDevice(device);
+        }
+
+        return IntPtr.Zero;
     }
 
-    private static IntPtr FindDeviceCore(IntPtr enumerate, string subsystem, string deviceType) {
-        if(enumerate == IntPtr.Zero)
+    public static IntPtr GetParentWithSubsystemDevtype(IntPtr device, string subsystem, string devtype) {
+        return FindParentWithSubsystemDevtype(device, subsystem, devtype);
+    }
+
+    private static IntPtr FindParentWithSubsystemDevtype(IntPtr device, string subsystem, string devtype) {
+        if(device == IntPtr.Zero)
             return IntPtr.Zero;
         if(string.IsNullOrEmpty(subsystem))
             throw new ArgumentNullException("subsystem cannot be blank.");
         try {
 
-            for(IntPtr h = enumerate; (h = LibudevLoader.GetNextDevice(h)) != IntPtr.Zero;) {
+            for(IntPtr h = device; (h = LibudevLoader.GetParentDevice(h)) != IntPtr.Zero;) {
                 try {
-                    var ss = NativeUtf8String.ToManagedString(LibudevLoader.GetSubsystemString(h));
+                    var ss = NativeUtf8String.ToManagedString(LibudevLoader.GetSubsystem(h));
                     if(string.IsNullOrEmpty(ss))
                         continue;
                     if(!subsystem.Equals(ss, StringComparison.OrdinalIgnoreCase))
                         continue;
-                    if(string.IsNullOrEmpty(deviceType))
+                    if(string.IsNullOrEmpty(devtype))
                         return h;
                     else {
-                        var dt = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnameString(h));
-                        if(!deviceType.Equals(dt, StringComparison.OrdinalIgnoreCase))
+                        var dt = NativeUtf8String.ToManagedString(LibudevLoader.GetDevtype(h));
+                        if(!devtype.Equals(dt, StringComparison.OrdinalIgnoreCase))
                             continue;
                         return h;
                     }
@@ -219,20 +219,20 @@ internal static class LibudevLoader {
         return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetSubsystemString(IntPtr list_entry) {
+    public static NativeUtf8String GetSubsystem(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.GetSubsystem(list_entry);
+                return LibUdevSoInterop.GetSubsystem(device);
             case LibudevVariant.Zero:
-                return UdevNative.GetSubsystem(list_entry);
+                return UdevNative.GetSubsystem(device);
             case LibudevVariant.One:
-                return LibUdevInterop.GetSubsystem(list_entry);
+                return LibUdevInterop.GetSubsystem(device);
         }
 
         return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetSysnameString(IntPtr device) {
+    public static NativeUtf8String GetDevtype(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetDevtype(device);
@@ -245,7 +245,7 @@ internal static class LibudevLoader {
         return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDevTypeString(IntPtr device) {
+    public static NativeUtf8String GetSyspath(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetSyspath(device);
@@ -258,7 +258,7 @@ internal static class LibudevLoader {
         return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDevnodeString(IntPtr device) {
+    public static NativeUtf8String GetSysname(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetSysname(device);
@@ -271,7 +271,7 @@ internal static class LibudevLoader {
         return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDriverString(IntPtr device) {
+    public static NativeUtf8String GetSysnum(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetSysnum(device);
@@ -284,7 +284,7 @@ internal static class LibudevLoader {
         return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetActionString(IntPtr device) {
+    public static NativeUtf8String GetDevnode(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetDevnode(device);
@@ -297,98 +297,98 @@ internal static class LibudevLoader {
         return default(NativeUtf8String);
     }
 
-    public static int GetAttributeCount(IntPtr monitor) {
+    public static int IsInitialized(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.IsInitialized(monitor);
+                return LibUdevSoInterop.IsInitialized(device);
             case LibudevVariant.Zero:
-                return UdevNative.IsInitialized(monitor);
+                return UdevNative.IsInitialized(device);
             case LibudevVariant.One:
-                return LibUdevInterop.IsInitialized(monitor);
+                return LibUdevInterop.IsInitialized(device);
         }
 
         return -1;
     }
 
-    public static NativeUtf8String GetSysattrString(IntPtr sysfs, string key) {
-        switch(variant) {
-            case LibudevVariant.Default:
-                return LibUdevSoInterop.GetPropertyValue(sysfs, key);
-            case LibudevVariant.Zero:
-                return UdevNative.GetPropertyValue(sysfs, key);
-            case LibudevVariant.One:
-                return LibUdevInterop.GetPropertyValue(sysfs, key);
-        }
-
-        return default(NativeUtf8String);
-    }
-
-    public static NativeUtf8String GetPropertyString(IntPtr monitor) {
-        switch(variant) {
-            case LibudevVariant.Default:
-                return LibUdevSoInterop.GetAction(monitor);
-            case LibudevVariant.Zero:
-                return UdevNative.GetAction(monitor);
-            case LibudevVariant.One:
-                return LibUdevInterop.GetAction(monitor);
-        }
-
-        return default(NativeUtf8String);
-    }
-
     public static NativeUtf8String GetPropertyValue(IntPtr device, string key) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.GetSysattrValue(device, key);
+                return LibUdevSoInterop.GetPropertyValue(device, key);
             case LibudevVariant.Zero:
-                return UdevNative.GetSysattrValue(device, key);
+                return UdevNative.GetPropertyValue(device, key);
             case LibudevVariant.One:
-                return LibUdevInterop.GetSysattrValue(device, key);
+                return LibUdevInterop.GetPropertyValue(device, key);
         }
 
         return default(NativeUtf8String);
     }
 
-    public static IntPtr GetParentHandle(IntPtr device) {
+    public static NativeUtf8String GetAction(IntPtr device) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.GetNextListEntry(device);
+                return LibUdevSoInterop.GetAction(device);
             case LibudevVariant.Zero:
-                return UdevNative.GetNextListEntry(device);
+                return UdevNative.GetAction(device);
             case LibudevVariant.One:
-                return LibUdevInterop.GetNextListEntry(device);
-        }
-
-        return IntPtr.Zero;
-    }
-
-    public static NativeUtf8String GetTagString(IntPtr device) {
-        switch(variant) {
-            case LibudevVariant.Default:
-                return LibUdevSoInterop.GetListEntryName(device);
-            case LibudevVariant.Zero:
-                return UdevNative.GetListEntryName(device);
-            case LibudevVariant.One:
-                return LibUdevInterop.GetListEntryName(device);
+                return LibUdevInterop.GetAction(device);
         }
 
         return default(NativeUtf8String);
     }
 
-    public static IntPtr GetLinkHandle(IntPtr device, string key) {
+    public static NativeUtf8String GetSysattrValue(IntPtr device, string sysattr) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.CreateMonitor(device, key);
+                return LibUdevSoInterop.GetSysattrValue(device, sysattr);
             case LibudevVariant.Zero:
-                return UdevNative.CreateMonitor(device, key);
+                return UdevNative.GetSysattrValue(device, sysattr);
             case LibudevVariant.One:
-                return LibUdevInterop.CreateMonitor(device, key);
+                return LibUdevInterop.GetSysattrValue(device, sysattr);
+        }
+
+        return default(NativeUtf8String);
+    }
+
+    public static IntPtr GetNextListEntry(IntPtr entry) {
+        switch(variant) {
+            case LibudevVariant.Default:
+                return LibUdevSoInterop.GetNextListEntry(entry);
+            case LibudevVariant.Zero:
+                return UdevNative.GetNextListEntry(entry);
+            case LibudevVariant.One:
+                return LibUdevInterop.GetNextListEntry(entry);
         }
 
         return IntPtr.Zero;
     }
 
-    public static int GetMajorNumber(IntPtr monitor) {
+    public static NativeUtf8String GetListEntryName(IntPtr entry) {
+        switch(variant) {
+            case LibudevVariant.Default:
+                return LibUdevSoInterop.GetListEntryName(entry);
+            case LibudevVariant.Zero:
+                return UdevNative.GetListEntryName(entry);
+            case LibudevVariant.One:
+                return LibUdevInterop.GetListEntryName(entry);
+        }
+
+        return default(NativeUtf8String);
+    }
+
+    public static IntPtr CreateMonitor(IntPtr udev, string name) {
+        switch(variant) {
+            case LibudevVariant.Default:
+                return LibUdevSoInterop.CreateMonitor(udev, name);
+            case LibudevVariant.Zero:
+                return UdevNative.CreateMonitor(udev, name);
+            case LibudevVariant.One:
+                return LibUdevInterop.CreateMonitor(udev, name);
+        }
+
+        return IntPtr.Zero;
+    }
+
+    public static int EnableReceiving(IntPtr monitor) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.EnableReceiving(monitor);
@@ -401,7 +401,7 @@ internal static class LibudevLoader {
         return -1;
     }
 
-    public static int GetMinorNumber(IntPtr monitor) {
+    public static int GetMonitorFd(IntPtr monitor) {
         switch(variant) {
             case LibudevVariant.Default:
                 return LibUdevSoInterop.GetMonitorFd(monitor);
@@ -414,27 +414,27 @@ internal static class LibudevLoader {
         return -1;
     }
 
-    public static IntPtr GetSeqnumHandle(IntPtr enumerator) {
+    public static IntPtr ReceiveDevice(IntPtr monitor) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.ReceiveDevice(enumerator);
+                return LibUdevSoInterop.ReceiveDevice(monitor);
             case LibudevVariant.Zero:
-                return UdevNative.ReceiveDevice(enumerator);
+                return UdevNative.ReceiveDevice(monitor);
             case LibudevVariant.One:
-                return LibUdevInterop.ReceiveDevice(enumerator);
+                return LibUdevInterop.ReceiveDevice(monitor);
         }
 
         return IntPtr.Zero;
     }
 
-    public static int SetTagValue(IntPtr monitor, string subsystem, string deviceType) {
+    public static int AddMonitorFilter(IntPtr monitor, string subsystem, string devtype) {
         switch(variant) {
             case LibudevVariant.Default:
-                return LibUdevSoInterop.AddMonitorFilter(monitor, subsystem, deviceType);
+                return LibUdevSoInterop.AddMonitorFilter(monitor, subsystem, devtype);
             case LibudevVariant.Zero:
-                return UdevNative.AddSubsystemDevtypeFilter(monitor, subsystem, deviceType);
+                return UdevNative.AddSubsystemDevtypeFilter(monitor, subsystem, devtype);
             case LibudevVariant.One:
-                return LibUdevInterop.AddMonitorFilter(monitor, subsystem, deviceType);
+                return LibUdevInterop.AddMonitorFilter(monitor, subsystem, devtype);
         }
 
         return -1;

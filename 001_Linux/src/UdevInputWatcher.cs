@@ -36,7 +36,7 @@ internal class UdevInputWatcher : IDisposable {
 
         // create a udev object and query immediately to see if there are any controllers already connected
         try {
-            m_udev = LibudevLoader.GetLibraryHandle();
+            m_udev = LibudevLoader.CreateContext();
             if(m_udev == IntPtr.Zero) return;
         } catch(Exception) {
             throw;
@@ -92,10 +92,10 @@ internal class UdevInputWatcher : IDisposable {
     private void StartUdevMonitor(IntPtr udev) {
         m_buffer = NativeBitArray.CreateBuffer();
         m_timeout = new NativeBuffer(DeviceHandles.HandlePair.ByteSize);
-        m_udevMon = LibudevLoader.GetLinkHandle(udev, "udev");
-        LibudevLoader.SetTagValue(m_udevMon, "input", null);
-        LibudevLoader.GetMajorNumber(m_udevMon);
-        m_udevMonFD = LibudevLoader.GetMinorNumber(m_udevMon);
+        m_udevMon = LibudevLoader.CreateMonitor(udev, "udev");
+        LibudevLoader.AddMonitorFilter(m_udevMon, "input", null);
+        LibudevLoader.EnableReceiving(m_udevMon);
+        m_udevMonFD = LibudevLoader.GetMonitorFd(m_udevMon);
     }
 
     private void QueryJoysticks(IntPtr udev) {
@@ -105,80 +105,80 @@ internal class UdevInputWatcher : IDisposable {
         IntPtr enumerate = IntPtr.Zero;
         List<DeviceInfo> udevJoysticks = new List<DeviceInfo>();
         try { 
-            enumerate = LibudevLoader.GetDeviceParent(udev);
-            LibudevLoader.SetDeviceProperty(enumerate, "input");
-            LibudevLoader.SetSysattrValue(enumerate, "event*");
-            LibudevLoader.GetDeviceNumber(enumerate);
-            for(IntPtr cur = LibudevLoader.GetDeviceNode(enumerate); cur != IntPtr.Zero; cur = LibudevLoader.GetParentHandle(cur)) {
+            enumerate = LibudevLoader.CreateEnumerator(udev);
+            LibudevLoader.AddSubsystemMatch(enumerate, "input");
+            LibudevLoader.AddSysnameMatch(enumerate, "event*");
+            LibudevLoader.ScanDevices(enumerate);
+            for(IntPtr cur = LibudevLoader.GetListEntries(enumerate); cur != IntPtr.Zero; cur = LibudevLoader.GetNextListEntry(cur)) {
 
-                string syspath = NativeUtf8String.ToManagedString(LibudevLoader.GetTagString(cur));
-                IntPtr dev = LibudevLoader.GetDeviceByName(udev, syspath);
+                string syspath = NativeUtf8String.ToManagedString(LibudevLoader.GetListEntryName(cur));
+                IntPtr dev = LibudevLoader.DeviceFromSyspath(udev, syspath);
                 if(dev == IntPtr.Zero) continue;
 
                 // Check the parent device to see if this is a joystick device and obtain what we need from its properties
-                IntPtr parent = LibudevLoader.GetNextDevice(dev);
+                IntPtr parent = LibudevLoader.GetParentDevice(dev);
                 DeviceInfo udevJoystick;
-                if(parent != IntPtr.Zero && LibudevLoader.GetDevnodeString(parent).ToString().StartsWith("input") && IsJoystickDevice(parent)) {
+                if(parent != IntPtr.Zero && LibudevLoader.GetSysname(parent).ToString().StartsWith("input") && IsJoystickDevice(parent)) {
 
                     udevJoystick = new DeviceInfo();
-                    IntPtr bluetoothdev = LibudevLoader.FindDevice(dev, "bluetooth", "link");
+                    IntPtr bluetoothdev = LibudevLoader.GetParentWithSubsystemDevtype(dev, "bluetooth", "link");
                     udevJoystick.IsPresent = bluetoothdev != IntPtr.Zero;
-                    udevJoystick.DisplayName = NativeUtf8String.ToManagedString(LibudevLoader.GetDevTypeString(parent));
-                    udevJoystick.Path = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "name")));
-                    try { udevJoystick.VendorIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/vendor")), 16); } catch { }
-                    try { udevJoystick.ProductIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/product")), 16); } catch { }
+                    udevJoystick.DisplayName = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(parent));
+                    udevJoystick.Path = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "name")));
+                    try { udevJoystick.VendorIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/vendor")), 16); } catch { }
+                    try { udevJoystick.ProductIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/product")), 16); } catch { }
                     if(!SteamDeviceFilter.IsControllerAllowed((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
                         udevJoysticks.Add(udevJoystick);
 
                         // Database fields
-                        udevJoystick.ProductLabel = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/bustype"));
-                        udevJoystick.Description = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "id/version"));                    
+                        udevJoystick.ProductLabel = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/bustype"));
+                        udevJoystick.Description = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/version"));                    
                         
                         // Get info from parent if udev device is for a bluetooth joystick
                         // Otherwise get manufacturer, product and serial from the parent USB device
                         if(udevJoystick.IsPresent) {
-                            udevJoystick.ClassName = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(bluetoothdev, "address"));
+                            udevJoystick.ClassName = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(bluetoothdev, "address"));
                             udevJoystick.SerialText = udevJoystick.Path;
                         } else {
-                            IntPtr usbdev = LibudevLoader.FindDevice(dev, "usb", "usb_device");
+                            IntPtr usbdev = LibudevLoader.GetParentWithSubsystemDevtype(dev, "usb", "usb_device");
                             if(usbdev != IntPtr.Zero) {
-                                udevJoystick.ManufacturerName = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "manufacturer")));
-                                udevJoystick.SerialText = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "product")));
-                                udevJoystick.FirmwareVersion = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(usbdev, "serial")));
+                                udevJoystick.ManufacturerName = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "manufacturer")));
+                                udevJoystick.SerialText = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "product")));
+                                udevJoystick.FirmwareVersion = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "serial")));
                             } else {
                                 udevJoystick.SerialText =  udevJoystick.Path;
                             }
                         }
 
                         // Capabilities
-                        udevJoystick.Strings.Abs = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/abs"));
-                        udevJoystick.Strings.Ev = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/ev"));
-                        udevJoystick.Strings.Ff = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/ff"));
-                        udevJoystick.Strings.Key = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/key"));
-                        udevJoystick.Strings.Led = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/led"));
-                        udevJoystick.Strings.Msc = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/msc"));
-                        udevJoystick.Strings.Rel = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/rel"));
-                        udevJoystick.Strings.Snd = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/snd"));
-                        udevJoystick.Strings.Sw = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(parent, "capabilities/sw"));
+                        udevJoystick.Strings.Abs = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/abs"));
+                        udevJoystick.Strings.Ev = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ev"));
+                        udevJoystick.Strings.Ff = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ff"));
+                        udevJoystick.Strings.Key = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/key"));
+                        udevJoystick.Strings.Led = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/led"));
+                        udevJoystick.Strings.Msc = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/msc"));
+                        udevJoystick.Strings.Rel = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/rel"));
+                        udevJoystick.Strings.Snd = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/snd"));
+                        udevJoystick.Strings.Sw = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/sw"));
 
                         // event device
-                        udevJoystick.Vendor = NativeUtf8String.ToManagedString(LibudevLoader.GetDevTypeString(dev));
-                        udevJoystick.Suffix = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnodeString(dev));
-                        udevJoystick.ProductName = NativeUtf8String.ToManagedString(LibudevLoader.GetDriverString(dev));
-                        udevJoystick.DevicePath = NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(dev));
-                        udevJoystick.InstancePath = NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(dev));
-                        udevJoystick.HardwareId = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnameString(dev));
-                        udevJoystick.IsVirtual = LibudevLoader.GetAttributeCount(dev) == 1;
+                        udevJoystick.Vendor = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(dev));
+                        udevJoystick.Suffix = NativeUtf8String.ToManagedString(LibudevLoader.GetSysname(dev));
+                        udevJoystick.ProductName = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnum(dev));
+                        udevJoystick.DevicePath = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnode(dev));
+                        udevJoystick.InstancePath = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnode(dev));
+                        udevJoystick.HardwareId = NativeUtf8String.ToManagedString(LibudevLoader.GetDevtype(dev));
+                        udevJoystick.IsVirtual = LibudevLoader.IsInitialized(dev) == 1;
                         udevJoystick.ComputeIdentity();
                     }
                 }
                 if(dev != IntPtr.Zero) {
-                    LibudevLoader.CloseEnumerator(dev);
+                    LibudevLoader.ReleaseDevice(dev);
                 }
             }
         } catch {
         } finally {
-            if(enumerate != IntPtr.Zero) LibudevLoader.UnloadLibrary(enumerate);
+            if(enumerate != IntPtr.Zero) LibudevLoader.ReleaseEnumerator(enumerate);
         }
 
         UpdateControllers(udevJoysticks);
@@ -246,11 +246,11 @@ internal class UdevInputWatcher : IDisposable {
 
         if(HasJoystickProperty(id)) return true;
 
-        for(int i = 0; i < 32; i++) if(!String.IsNullOrEmpty(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "js" + i.ToString() + "/dev")))) return true;
+        for(int i = 0; i < 32; i++) if(!String.IsNullOrEmpty(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(id, "js" + i.ToString() + "/dev")))) return true;
 
         try {
-            ushort vid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "id/vendor")), 16);
-            ushort pid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "id/product")), 16);
+            ushort vid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(id, "id/vendor")), 16);
+            ushort pid = (ushort)Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(id, "id/product")), 16);
             if(HidJoystick.IsSupportedDevice(vid, pid)) return true;
         } catch {
             return false;
@@ -260,7 +260,7 @@ internal class UdevInputWatcher : IDisposable {
     }
 
     private static bool HasJoystickProperty(IntPtr id) {
-        string joystick = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrString(id, "ID_INPUT_JOYSTICK"));
+        string joystick = NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyValue(id, "ID_INPUT_JOYSTICK"));
         if(String.IsNullOrEmpty(joystick)) return false;
         
         int val;
@@ -282,13 +282,13 @@ internal class UdevInputWatcher : IDisposable {
             NativeBitArray.SetBit(udevMonFD, m_buffer);
             while(NativeBitArray.select(udevMonFD + 1, (IntPtr)m_buffer, IntPtr.Zero, IntPtr.Zero, (IntPtr)m_timeout) >= 0 && NativeBitArray.TestBit(udevMonFD, m_buffer)) {
                 // Get device
-                IntPtr id = LibudevLoader.GetSeqnumHandle(udevMon);
+                IntPtr id = LibudevLoader.ReceiveDevice(udevMon);
                 if(id == IntPtr.Zero) return;
                 // Get action type
-                NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyString(id));
-                var evt = new UdevEvent(NativeUtf8String.ToManagedString(LibudevLoader.GetActionString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetSubsystemString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetSysnameString(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetPropertyString(id)));
+                NativeUtf8String.ToManagedString(LibudevLoader.GetAction(id));
+                var evt = new UdevEvent(NativeUtf8String.ToManagedString(LibudevLoader.GetDevnode(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetSubsystem(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetDevtype(id)), NativeUtf8String.ToManagedString(LibudevLoader.GetAction(id)));
                 m_DeviceEventQueue.Enqueue(evt);
-                LibudevLoader.CloseEnumerator(id);
+                LibudevLoader.ReleaseDevice(id);
             }
         }
     }
@@ -325,7 +325,7 @@ internal class UdevInputWatcher : IDisposable {
         TerminateThread(true);
 
         if(m_udevMon != IntPtr.Zero) NativeFile.CloseFile(m_udevMonFD); // stops the monitor receiving events nobody reads
-        if(m_udev != IntPtr.Zero) LibudevLoader.ReleaseLibraryHandle(m_udev);
+        if(m_udev != IntPtr.Zero) LibudevLoader.ReleaseContext(m_udev);
         if(m_buffer != null) m_buffer.Dispose();
         if(m_timeout != null) m_timeout.Dispose();
 

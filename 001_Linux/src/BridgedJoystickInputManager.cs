@@ -221,10 +221,10 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
             newEntry.productVersion = controller.ProductVersion;
             newEntry.controllerKind = controller.Device;
 
-            newEntry.sortKey = device.ButtonCount;
-            newEntry.hardwareAxes = device.HatCount;
-            newEntry.hardwareButtons = device.AxisCount;
-            newEntry.hardwareHats = device.BallCount;
+            newEntry.sortKey = device.InstanceId;
+            newEntry.hardwareAxes = device.AxisCount;
+            newEntry.hardwareButtons = device.ButtonCount;
+            newEntry.hardwareHats = device.HatCount;
 
             newEntry.isBluetooth = controller.IsBluetooth;
             newEntry.supportsVibration = controller.VibrationSupported;
@@ -692,7 +692,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
             UpdateAxisValues();
             UpdateButtonValues();
 
-            if (!receivedInput && hardwareJoystick.SupportsVibration) receivedInput = true;
+            if (!receivedInput && hardwareJoystick.HasReceivedInput) receivedInput = true;
         }
 
         [CustomObfuscation(rename = false)]
@@ -824,7 +824,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
             {
                 int sourceHat = axisMap.sourceHat;
                 if (sourceHat < 0 || sourceHat >= hardwareHats || sourceHat >= 4) return 0.0f;
-                int hatDirectionAngle = hardwareJoystick.GetBallDelta(sourceHat);
+                int hatDirectionAngle = hardwareJoystick.GetHatAngle(sourceHat);
                 if (hatDirectionAngle < 0) return 0.0f;
                 float val;
                 if (axisMap.sourceHatDirection == AxisDirection.Vertical)
@@ -914,21 +914,21 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
                 switch (buttonMap.sourceHatDirection)
                 {
                     case HatDirection.Up:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 0, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 0, buttonMap.sourceHatType);
                     case HatDirection.UpRight:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 1, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 1, buttonMap.sourceHatType);
                     case HatDirection.Right:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 2, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 2, buttonMap.sourceHatType);
                     case HatDirection.DownRight:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 3, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 3, buttonMap.sourceHatType);
                     case HatDirection.Down:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 4, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 4, buttonMap.sourceHatType);
                     case HatDirection.DownLeft:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 5, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 5, buttonMap.sourceHatType);
                     case HatDirection.Left:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 6, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 6, buttonMap.sourceHatType);
                     case HatDirection.UpLeft:
-                        return HatAngleMatches(hardwareJoystick.GetBallDelta(sourceHat), 7, buttonMap.sourceHatType);
+                        return HatAngleMatches(hardwareJoystick.GetHatAngle(sourceHat), 7, buttonMap.sourceHatType);
                 }
             }
             return false;

@@ -13,7 +13,7 @@ internal class ButtonInput : InputSourceBase {
         UpdateValue(value, Rewired.ReInput.realTime);
     }
 
-    public void SetUpdateLoop2(Rewired.UpdateLoopType updateLoop) {
+    public void SetUpdateLoop(Rewired.UpdateLoopType updateLoop) {
         buttonLoopSet.SetUpdateLoop(updateLoop);
     }
 

@@ -8,7 +8,7 @@ using Rewired.Utils.Classes.Data;
 
 internal partial class HidJoystick : VibrationSourceBase, IDisposable, IController, IInputDevice
 {
-    public bool IsConnected3
+    public bool IsUsable
     {
         get
         {
@@ -64,7 +64,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         this.getCapabilities();
 
         //Get joystick specific data if the HID device has any
-        if (!this.IsConnected3) {
+        if (!this.IsUsable) {
             return;
         }
 
@@ -106,13 +106,13 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
     {
         for (int i = 0; i < this._buttonCount; i++)
         {
-            this._buttons[i].SetUpdateLoop2(updateLoop);
+            this._buttons[i].SetUpdateLoop(updateLoop);
         }
         this.PollDevice();
-        if (this.isInitialized)
+        if (this.vibrationChanged)
         {
             this.UpdateVibration();
-            this.isInitialized = false;
+            this.vibrationChanged = false;
         }
     }
 
@@ -152,7 +152,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
                 this._vibrateStruct.WeakMagnitude = convertedValue;
                 break;
         }
-        this.isInitialized = true;
+        this.vibrationChanged = true;
     }
 
     public void SetRumbleMotors(float impactMotor, float rumbleMotor)
@@ -165,7 +165,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         this._vibrateStruct.StrongMagnitude = (ushort)(MathTools.Clamp01(rumbleMotor) * ushort.MaxValue);
         this._vibrateStruct.WeakMagnitude = (ushort)(MathTools.Clamp01(impactMotor) * ushort.MaxValue);
 
-        this.isInitialized = true;
+        this.vibrationChanged = true;
     }
 
     public override void StopVibration()
@@ -262,10 +262,10 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         {
             return 0f;
         }
-        return this._axes[index].Value2;
+        return this._axes[index].ScaledValue;
     }
 
-    public int GetHatValue(int index)
+    public int GetAxisRawValue(int index)
     {
         if (index < 0 || index >= this._axisCount)
         {
@@ -283,7 +283,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         return this._buttons[index].CurrentValue;
     }
 
-    public int GetBallDelta(int index)
+    public int GetHatAngle(int index)
     {
         if (index < 0 || index >= this._hatCount)
         {
@@ -489,13 +489,13 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
 
     ~HidJoystick()
     {
-        this.Dispose4(false);
+        this.Dispose(false);
     }
 
-    protected override void Dispose4(bool disposing)
+    protected override void Dispose(bool disposing)
     {
         if (this._isDisposed) return;
-        base.Dispose4(disposing);
+        base.Dispose(disposing);
         this._isDisposed = true;
     }
 

@@ -37,18 +37,18 @@ internal partial class HidJoystick
     private bool _isDisposed;
 
     // Read from the device record, so they are known when the base constructor runs OnInitialize.
-    private bool _supportsVibration => SupportsVibration2();
+    private bool _supportsVibration => CanRumble();
     private int _motorCount => MotorCount();
     private int _vendorID => VendorId();
     private int _productID => ProductId();
 
-    public int ButtonCount => GetInstanceId();
-    public int AxisCount => GetButtonCount();
-    public int HatCount => GetAxisCount();
-    public int BallCount => GetHatCount();
+    public int InstanceId => GetInstanceId();
+    public int ButtonCount => GetButtonCount();
+    public int AxisCount => GetAxisCount();
+    public int HatCount => GetHatCount();
     public bool IsConnected => HasElements();
     public InputSource Source => GetInputSource();
-    public bool SupportsVibration => HasPendingChanges();
+    public bool HasReceivedInput => HasPendingChanges();
 
     /// <summary>
     /// Drains the device's queued input events, then polls the element states. Relative axes

@@ -3,25 +3,25 @@ using System;
 #nullable disable
 internal interface IInputDevice : IDisposable, IController
 {
+  int InstanceId { get; }
+
   int ButtonCount { get; }
 
   int AxisCount { get; }
 
   int HatCount { get; }
 
-  int BallCount { get; }
-
   bool IsConnected { get; }
 
   Rewired.InputSource Source { get; }
 
-  bool SupportsVibration { get; }
+  bool HasReceivedInput { get; }
 
   float GetAxisValue(int index);
 
-  int GetHatValue(int index);
+  int GetAxisRawValue(int index);
 
   bool IsButtonPressed(int index);
 
-  int GetBallDelta(int index);
+  int GetHatAngle(int index);
 }

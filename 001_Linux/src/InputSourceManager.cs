@@ -9,7 +9,7 @@ internal class InputSourceManager : System.IDisposable, Rewired.Interfaces.IInpu
 	[Rewired.CustomObfuscation(rename = false)]
 	public event System.Action DeviceChangedEvent;
 
-	public InputSourceManager(Rewired.Config.UpdateLoopSetting updateLoopSetting, bool option1, bool option2, bool option3, bool option4)
+	public InputSourceManager(Rewired.Config.UpdateLoopSetting updateLoopSetting, bool isJoystickSource, bool fetchJoystickValues, bool registerNewArrivals, bool nameJoysticksBySlot)
 	{
 		try
 		{
@@ -74,16 +74,16 @@ internal class InputSourceManager : System.IDisposable, Rewired.Interfaces.IInpu
 
 	public void Dispose()
 	{
-		Dispose2(true);
+		Dispose(true);
 		System.GC.SuppressFinalize(this);
 	}
 
 	~InputSourceManager()
 	{
-		Dispose2(false);
+		Dispose(false);
 	}
 
-	protected virtual void Dispose2(bool disposing)
+	protected virtual void Dispose(bool disposing)
 	{
 		if (!disposed)
 		{

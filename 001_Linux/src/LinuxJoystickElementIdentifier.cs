@@ -14,7 +14,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
     private int deviceId;
 
     InputSourceManager source;
-    IInputDevice deviceInfo;
+    IInputDevice monitoredDevice;
 
     private Guid monitoredDeviceId;
     private IList<IInputDevice> joysticks;
@@ -114,13 +114,13 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         }
 
         // Get new monitored joystick
-        if ((deviceInfo == null) || deviceChanged) {
+        if ((monitoredDevice == null) || deviceChanged) {
             // The previous device's update callback is removed before another device is selected.
             // OnDestroy does the same for the last one.
-            if(deviceInfo != null) ((IController)deviceInfo).RemoveUpdateCallback();
-            deviceInfo = joysticks[deviceId];
-            if(deviceInfo == null) return;
-            ((IController)deviceInfo).Reset();
+            if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
+            monitoredDevice = joysticks[deviceId];
+            if(monitoredDevice == null) return;
+            ((IController)monitoredDevice).Reset();
         }
 
         // Print list of joysticks
@@ -130,7 +130,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         }
         outString += "\n";
 
-        IController controller = (IController)deviceInfo;
+        IController controller = (IController)monitoredDevice;
 
         // Print current device info
         outString += "Current Device " + deviceId.ToString() + ": \"" + controller.name + "\"\n";
@@ -143,9 +143,9 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         outString += "\n";
 
         // Print counts
-        AddOutput("Axis Count", deviceInfo.HatCount);
-        AddOutput("Button Count", deviceInfo.AxisCount);
-        AddOutput("Hat Count", deviceInfo.BallCount);
+        AddOutput("Axis Count", monitoredDevice.AxisCount);
+        AddOutput("Button Count", monitoredDevice.ButtonCount);
+        AddOutput("Hat Count", monitoredDevice.HatCount);
         outString += "\n";
 
         // Log to console
@@ -157,15 +157,15 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         }
 
         // Print axis info
-        for (int i = 0; i < deviceInfo.HatCount; i++) {
-            string label = deviceInfo.GetAxisValue(i).ToString() + " (" + deviceInfo.GetHatValue(i).ToString() + ")";
+        for (int i = 0; i < monitoredDevice.AxisCount; i++) {
+            string label = monitoredDevice.GetAxisValue(i).ToString() + " (" + monitoredDevice.GetAxisRawValue(i).ToString() + ")";
             string labelAddress = "Axis " + i.ToString();
             AddOutput(labelAddress, label);
         }
 
         // Print hat info
-        for (int i = 0; i < deviceInfo.BallCount; i++) {
-            int angle = deviceInfo.GetBallDelta(i);
+        for (int i = 0; i < monitoredDevice.HatCount; i++) {
+            int angle = monitoredDevice.GetHatAngle(i);
             string labelAddress = "Hat " + i.ToString();
             AddOutput(labelAddress, angle);
         }
@@ -174,8 +174,8 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         string pressed = "";
         // Builds a comma-separated list of pressed button indices, such as "0, 3". It stays empty
         // when nothing is pressed.
-        for (int i = 0; i < deviceInfo.AxisCount; i++) {
-            if (deviceInfo.IsButtonPressed(i)) {
+        for (int i = 0; i < monitoredDevice.ButtonCount; i++) {
+            if (monitoredDevice.IsButtonPressed(i)) {
                 if (pressed != "") {
                     pressed += ", ";
                 }
@@ -189,7 +189,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
 
     public void OnDestroy()
     {
-        if(deviceInfo != null) ((IController)deviceInfo).RemoveUpdateCallback();
+        if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
         if(!isStarted) return;
         Rewired.ReInput.primaryInputManager.SystemDeviceConnectedEvent -= OnDeviceConnectedEvent;
         Rewired.ReInput.primaryInputManager.SystemDeviceDisconnectedEvent -= OnDeviceDisconnectedEvent;
@@ -228,8 +228,8 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
     private void Reset()
     {
         deviceId = 0;
-        if(deviceInfo != null) ((IController)deviceInfo).RemoveUpdateCallback();
-        deviceInfo = null;
+        if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
+        monitoredDevice = null;
         monitoredDeviceId = Guid.Empty;
         joysticks = null;
         isDisconnected = false;

@@ -4,7 +4,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
 {
     private readonly DeviceInfo deviceInfo;
     private AccessMode accessMode;
-    protected bool isInitialized;
+    protected bool vibrationChanged;
     private bool disposed;
 
     public abstract InputDeviceType Device { get; }
@@ -40,13 +40,13 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     [System.Runtime.CompilerServices.SpecialName]
     public string Name()
     {
-        return deviceInfo.Path;
+        return deviceInfo.Name;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public string SerialNumber()
+    public string ProductName()
     {
-        return deviceInfo.SerialText;
+        return deviceInfo.ProductName;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -68,7 +68,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public Rewired.PidVid ProductKey()
+    public Rewired.PidVid VidPid()
     {
         return deviceInfo.VidPid;
     }
@@ -80,9 +80,9 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public bool IsConnected2()
+    public bool IsBluetoothDevice()
     {
-        return deviceInfo.IsPresent;
+        return deviceInfo.IsBluetooth;
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -92,7 +92,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public bool SupportsVibration2()
+    public bool CanRumble()
     {
         return deviceInfo.Capabilities.HasRumble;
     }
@@ -100,7 +100,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     [System.Runtime.CompilerServices.SpecialName]
     public int MotorCount()
     {
-        if (!SupportsVibration2())
+        if (!CanRumble())
         {
             return 0;
         }
@@ -110,17 +110,17 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     string IController.Name => Name();
     string IController.name => Name();
     string IController.SystemDeviceName => Name();
-    string IController.productName => SerialNumber();
+    string IController.productName => ProductName();
     string IController.manufacturerName => Manufacturer();
-    Rewired.PidVid IController.descriptiveDeviceName => ProductKey();
+    Rewired.PidVid IController.descriptiveDeviceName => VidPid();
     System.Guid IController.InstanceGuid => InstanceGuid();
     System.Guid IController.deviceInstanceGuid => InstanceGuid();
-    Rewired.PidVid IController.PidVid => ProductKey();
+    Rewired.PidVid IController.PidVid => VidPid();
     int IController.ProductId => ProductId();
-    int IController.ProductVersion => int.TryParse(deviceInfo.Description, System.Globalization.NumberStyles.HexNumber, null, out int version) ? version : 0;
-    bool IController.IsBluetooth => IsConnected2();
-    bool IController.isBluetooth => IsConnected2();
-    bool IController.VibrationSupported => SupportsVibration2();
+    int IController.ProductVersion => int.TryParse(deviceInfo.Version, System.Globalization.NumberStyles.HexNumber, null, out int version) ? version : 0;
+    bool IController.IsBluetooth => IsBluetoothDevice();
+    bool IController.isBluetooth => IsBluetoothDevice();
+    bool IController.VibrationSupported => CanRumble();
     int IController.VibrationMotorCount => MotorCount();
     Rewired.Controller.Extension IController.Extension => ExtensionInfo();
     public void Refresh() => Initialize();
@@ -226,16 +226,16 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
 
     public void Dispose()
     {
-        Dispose4(true);
+        Dispose(true);
         System.GC.SuppressFinalize(this);
     }
 
     ~VibrationSourceBase()
     {
-        Dispose4(false);
+        Dispose(false);
     }
 
-    protected virtual void Dispose4(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         if (disposed) return;
         Release();
@@ -245,32 +245,32 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
 
 internal class DeviceInfo
 {
-    public string DisplayName;
-    public readonly DeviceStrings Strings;
+    public string InputSyspath;
+    public readonly DeviceStrings CapabilityStrings;
     public readonly DeviceCapabilities Capabilities;
-    public string Vendor;
-    public string Suffix;
-    public string ProductName;
+    public string Syspath;
+    public string Sysname;
+    public string Sysnum;
     public string DevicePath;
     public string InstancePath;
-    public string HardwareId;
-    public string Path;
-    public bool IsVirtual;
-    public bool IsPresent;
-    public string ProductLabel;
-    public string ClassName;
-    public string Description;
+    public string Devtype;
+    public string Name;
+    public bool IsInitialized;
+    public bool IsBluetooth;
+    public string BusType;
+    public string BluetoothAddress;
+    public string Version;
     public int VendorIdentifier;
     public int ProductIdentifier;
     public string ManufacturerName;
-    public string SerialText;
-    public string FirmwareVersion;
+    public string ProductName;
+    public string SerialNumber;
     public Rewired.PidVid VidPid;
     public System.Guid InstanceId;
 
     public DeviceInfo()
     {
-        Strings = new DeviceStrings();
+        CapabilityStrings = new DeviceStrings();
         Capabilities = new DeviceCapabilities();
     }
 
@@ -285,8 +285,8 @@ internal class DeviceInfo
         if (deviceInfo == null) return false;
         if (VendorIdentifier != deviceInfo.VendorIdentifier) return false;
         if (ProductIdentifier != deviceInfo.ProductIdentifier) return false;
-        if (SerialText != deviceInfo.SerialText) return false;
-        if (IsPresent != deviceInfo.IsPresent) return false;
+        if (ProductName != deviceInfo.ProductName) return false;
+        if (IsBluetooth != deviceInfo.IsBluetooth) return false;
         if (InstancePath != deviceInfo.InstancePath) return false;
         return true;
     }
@@ -318,7 +318,7 @@ internal class AxisState : InputSourceBase
 
     public bool IsAbsolute => isAbsolute;
 
-    public float Value2
+    public float ScaledValue
     {
         get
         {

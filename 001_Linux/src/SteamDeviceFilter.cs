@@ -48,7 +48,7 @@ internal static class SteamDeviceFilter
     /// Always returns false when Steam is not detected. Otherwise it checks the include list when
     /// it has entries, and the ignore list only when the include list is empty.
     /// </summary>
-    internal static bool IsControllerAllowed(ushort vendorId, ushort productId)
+    internal static bool IsControllerIgnored(ushort vendorId, ushort productId)
     {
 
         if (!isSteamRunning) return false;

@@ -132,20 +132,20 @@ internal class InputReadState
 
 internal struct UdevEvent
 {
-    public string name;
+    public string devnode;
 
-    public string path;
+    public string subsystem;
 
-    public string manufacturer;
+    public string devtype;
 
-    public string product;
+    public string action;
 
-    public UdevEvent(string name, string path, string manufacturer, string product)
+    public UdevEvent(string devnode, string subsystem, string devtype, string action)
     {
-        this.name = name;
-        this.path = path;
-        this.manufacturer = manufacturer;
-        this.product = product;
+        this.devnode = devnode;
+        this.subsystem = subsystem;
+        this.devtype = devtype;
+        this.action = action;
     }
 }
 

@@ -122,53 +122,53 @@ internal class UdevInputWatcher : IDisposable {
 
                     udevJoystick = new DeviceInfo();
                     IntPtr bluetoothdev = LibudevLoader.GetParentWithSubsystemDevtype(dev, "bluetooth", "link");
-                    udevJoystick.IsPresent = bluetoothdev != IntPtr.Zero;
-                    udevJoystick.DisplayName = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(parent));
-                    udevJoystick.Path = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "name")));
+                    udevJoystick.IsBluetooth = bluetoothdev != IntPtr.Zero;
+                    udevJoystick.InputSyspath = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(parent));
+                    udevJoystick.Name = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "name")));
                     try { udevJoystick.VendorIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/vendor")), 16); } catch { }
                     try { udevJoystick.ProductIdentifier = Convert.ToInt32(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/product")), 16); } catch { }
-                    if(!SteamDeviceFilter.IsControllerAllowed((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
+                    if(!SteamDeviceFilter.IsControllerIgnored((ushort)udevJoystick.VendorIdentifier, (ushort)udevJoystick.ProductIdentifier)) {
                         udevJoysticks.Add(udevJoystick);
 
                         // Database fields
-                        udevJoystick.ProductLabel = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/bustype"));
-                        udevJoystick.Description = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/version"));                    
+                        udevJoystick.BusType = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/bustype"));
+                        udevJoystick.Version = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "id/version"));                    
                         
                         // Get info from parent if udev device is for a bluetooth joystick
                         // Otherwise get manufacturer, product and serial from the parent USB device
-                        if(udevJoystick.IsPresent) {
-                            udevJoystick.ClassName = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(bluetoothdev, "address"));
-                            udevJoystick.SerialText = udevJoystick.Path;
+                        if(udevJoystick.IsBluetooth) {
+                            udevJoystick.BluetoothAddress = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(bluetoothdev, "address"));
+                            udevJoystick.ProductName = udevJoystick.Name;
                         } else {
                             IntPtr usbdev = LibudevLoader.GetParentWithSubsystemDevtype(dev, "usb", "usb_device");
                             if(usbdev != IntPtr.Zero) {
                                 udevJoystick.ManufacturerName = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "manufacturer")));
-                                udevJoystick.SerialText = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "product")));
-                                udevJoystick.FirmwareVersion = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "serial")));
+                                udevJoystick.ProductName = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "product")));
+                                udevJoystick.SerialNumber = StringTools.SanitizeDeviceString(NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(usbdev, "serial")));
                             } else {
-                                udevJoystick.SerialText =  udevJoystick.Path;
+                                udevJoystick.ProductName =  udevJoystick.Name;
                             }
                         }
 
                         // Capabilities
-                        udevJoystick.Strings.Abs = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/abs"));
-                        udevJoystick.Strings.Ev = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ev"));
-                        udevJoystick.Strings.Ff = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ff"));
-                        udevJoystick.Strings.Key = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/key"));
-                        udevJoystick.Strings.Led = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/led"));
-                        udevJoystick.Strings.Msc = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/msc"));
-                        udevJoystick.Strings.Rel = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/rel"));
-                        udevJoystick.Strings.Snd = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/snd"));
-                        udevJoystick.Strings.Sw = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/sw"));
+                        udevJoystick.CapabilityStrings.Abs = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/abs"));
+                        udevJoystick.CapabilityStrings.Ev = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ev"));
+                        udevJoystick.CapabilityStrings.Ff = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/ff"));
+                        udevJoystick.CapabilityStrings.Key = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/key"));
+                        udevJoystick.CapabilityStrings.Led = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/led"));
+                        udevJoystick.CapabilityStrings.Msc = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/msc"));
+                        udevJoystick.CapabilityStrings.Rel = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/rel"));
+                        udevJoystick.CapabilityStrings.Snd = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/snd"));
+                        udevJoystick.CapabilityStrings.Sw = NativeUtf8String.ToManagedString(LibudevLoader.GetSysattrValue(parent, "capabilities/sw"));
 
                         // event device
-                        udevJoystick.Vendor = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(dev));
-                        udevJoystick.Suffix = NativeUtf8String.ToManagedString(LibudevLoader.GetSysname(dev));
-                        udevJoystick.ProductName = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnum(dev));
+                        udevJoystick.Syspath = NativeUtf8String.ToManagedString(LibudevLoader.GetSyspath(dev));
+                        udevJoystick.Sysname = NativeUtf8String.ToManagedString(LibudevLoader.GetSysname(dev));
+                        udevJoystick.Sysnum = NativeUtf8String.ToManagedString(LibudevLoader.GetSysnum(dev));
                         udevJoystick.DevicePath = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnode(dev));
                         udevJoystick.InstancePath = NativeUtf8String.ToManagedString(LibudevLoader.GetDevnode(dev));
-                        udevJoystick.HardwareId = NativeUtf8String.ToManagedString(LibudevLoader.GetDevtype(dev));
-                        udevJoystick.IsVirtual = LibudevLoader.IsInitialized(dev) == 1;
+                        udevJoystick.Devtype = NativeUtf8String.ToManagedString(LibudevLoader.GetDevtype(dev));
+                        udevJoystick.IsInitialized = LibudevLoader.IsInitialized(dev) == 1;
                         udevJoystick.ComputeIdentity();
                     }
                 }
@@ -207,7 +207,7 @@ internal class UdevInputWatcher : IDisposable {
 
                 // No controller for the same device exists, add a new controller
                 var newCtrl = new HidJoystick(udev);
-                if(newCtrl.IsConnected3 == false) newCtrl.Dispose();
+                if(newCtrl.IsUsable == false) newCtrl.Dispose();
                 else newList.Add((IController)newCtrl);
             }
             
@@ -302,15 +302,15 @@ internal class UdevInputWatcher : IDisposable {
     #region IDispose
 
     public void Dispose() {
-        Dispose3(true);
+        Dispose(true);
         GC.SuppressFinalize(this);
     }
 
     ~UdevInputWatcher() {
-        Dispose3(false);
+        Dispose(false);
     }
 
-    protected virtual void Dispose3(bool disposing) {
+    protected virtual void Dispose(bool disposing) {
         if(m_Disposed) return;
 
         // Release managed resources

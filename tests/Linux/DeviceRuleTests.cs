@@ -22,17 +22,17 @@ public class DeviceRuleTests
         {
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES", "0x1209/0x0002, 045e:028e, 0x12/0x34, zz");
             SteamDeviceFilter.LoadIgnoreLists();
-            Assert.True(SteamDeviceFilter.IsControllerAllowed(0x1209, 0x0002));
-            Assert.True(SteamDeviceFilter.IsControllerAllowed(0x045e, 0x028e));
-            Assert.False(SteamDeviceFilter.IsControllerAllowed(0x0012, 0x0034));
-            Assert.False(SteamDeviceFilter.IsControllerAllowed(0x1209, 0x0001));
+            Assert.True(SteamDeviceFilter.IsControllerIgnored(0x1209, 0x0002));
+            Assert.True(SteamDeviceFilter.IsControllerIgnored(0x045e, 0x028e));
+            Assert.False(SteamDeviceFilter.IsControllerIgnored(0x0012, 0x0034));
+            Assert.False(SteamDeviceFilter.IsControllerIgnored(0x1209, 0x0001));
 
             // With an except list, only its devices (and Valve's own) are kept, whatever the ignore list says.
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES_EXCEPT", "0x1209/0x0002");
             SteamDeviceFilter.LoadIgnoreLists();
-            Assert.False(SteamDeviceFilter.IsControllerAllowed(0x1209, 0x0002));
-            Assert.True(SteamDeviceFilter.IsControllerAllowed(0x1209, 0x0001));
-            Assert.False(SteamDeviceFilter.IsControllerAllowed(0x28de, 0x1142));
+            Assert.False(SteamDeviceFilter.IsControllerIgnored(0x1209, 0x0002));
+            Assert.True(SteamDeviceFilter.IsControllerIgnored(0x1209, 0x0001));
+            Assert.False(SteamDeviceFilter.IsControllerIgnored(0x28de, 0x1142));
         }
         finally
         {
@@ -40,7 +40,7 @@ public class DeviceRuleTests
             Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES_EXCEPT", null);
             SteamDeviceFilter.LoadIgnoreLists();
         }
-        Assert.False(SteamDeviceFilter.IsControllerAllowed(0x1209, 0x0002));
+        Assert.False(SteamDeviceFilter.IsControllerIgnored(0x1209, 0x0002));
     }
 
     /// <summary>A known controller's map reading the USB pad: X right, Y centred, Z low, buttons 0 and 7 held, hat up.</summary>

@@ -23,23 +23,23 @@ public class ElementRuleTests
     public void AbsoluteAxisScalesItsRangeToPlusMinusOne()
     {
         var axis = AxisState.CreateFromSettings(1, Abs(255, 0, 255));
-        Assert.Equal(1f, axis.Value2);
+        Assert.Equal(1f, axis.ScaledValue);
         Assert.True(axis.WasTrueThisFrame);
 
         axis.SetValue(0, 0);
-        Assert.Equal(-1f, axis.Value2);
+        Assert.Equal(-1f, axis.ScaledValue);
         axis.SetValue(128, 0);
-        Assert.Equal(0f, axis.Value2);
+        Assert.Equal(0f, axis.ScaledValue);
         axis.SetValue(64, 0);
-        Assert.Equal(-0.498f, axis.Value2, 3);
+        Assert.Equal(-0.498f, axis.ScaledValue, 3);
 
         // A range whose minimum is not below its maximum is read as the full 16-bit range.
-        Assert.Equal(1f, AxisState.CreateFromSettings(2, Abs(32767, 10, 10)).Value2);
+        Assert.Equal(1f, AxisState.CreateFromSettings(2, Abs(32767, 10, 10)).ScaledValue);
 
         var relative = AxisState.Create(0);
         relative.AddValue(5, 0);
         relative.AddValue(-2, 0);
-        Assert.Equal(3f, relative.Value2);
+        Assert.Equal(3f, relative.ScaledValue);
         Assert.False(relative.range.HasRange);
     }
 

@@ -70,28 +70,28 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
 
         if (this._buttonCount > 0)
         {
-            this._buttonIndexToElementIdentifierId = new Dictionary<int, ButtonInput>();
+            this._buttonsByCode = new Dictionary<int, ButtonInput>();
             for (int i = 0; i < this._buttonCount; i++)
             {
-                this._buttonIndexToElementIdentifierId.Add(this._buttons[i].Index, this._buttons[i]);
+                this._buttonsByCode.Add(this._buttons[i].Index, this._buttons[i]);
             }
         }
 
         if (this._axisCount > 0)
         {
-            this._axisIndexToElementIdentifierId = new Dictionary<int, AxisState>();
+            this._axesByCode = new Dictionary<int, AxisState>();
             for (int i = 0; i < this._axisCount; i++)
             {
-                this._axisIndexToElementIdentifierId.Add(this._axes[i].Index, this._axes[i]);
+                this._axesByCode.Add(this._axes[i].Index, this._axes[i]);
             }
         }
 
         if (this._hatCount > 0)
         {
-            this._hatIndexToElementIdentifierId = new Dictionary<int, StickAngleInput>();
+            this._hatsByCode = new Dictionary<int, StickAngleInput>();
             for (int i = 0; i < this._hatCount; i++)
             {
-                this._hatIndexToElementIdentifierId.Add(this._hats[i].Index, this._hats[i]);
+                this._hatsByCode.Add(this._hats[i].Index, this._hats[i]);
             }
         }
 
@@ -190,7 +190,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         {
             return;
         }
-        NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeDeviceInfoRequest(), (IntPtr)(NativeBuffer)e);
+        NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeUploadEffectRequest(), (IntPtr)(NativeBuffer)e);
     }
 
     void SendVibrationEvent(OutputReport e)
@@ -292,7 +292,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         return this._hats[index].Angle;
     }
 
-    int GetElementIndex(int evId, NativeBuffer data)
+    int GetKeyValue(int evId, NativeBuffer data)
     {
         int byteAddress = evId / 8;
         int remainder = evId % 8;
@@ -306,7 +306,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
     /// <summary>Creates the axis for an element</summary>
     /// <param name="elementId">The Linux event element ID</param>
     /// <returns>The axis for the requested element ID</returns>
-    AxisState ConvertElementIDToID(int elementId)
+    AxisState CreateRelativeAxis(int elementId)
     {
         //Check to see if a driver special functionality is enabled for this device
         if (SpecialDevices.RequiresRelativeToAbsoluteAxisConversion((ushort)this._vendorID, (ushort)this._productID, null) && elementId >= 0x00 && elementId <= 0x0F)
@@ -321,12 +321,12 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         return AxisState.Create(elementId);
     }
 
-    private void ReadEvents()
+    private void PollElementStates()
     {
         double time = ReInput.realTime;
         for (int i = 0; i < this._axisCount; i++)
         {
-            if (this._axes[i].range.IsRelative && this.TryReadElementState(this._axes[i].Index, this._readState))
+            if (this._axes[i].range.HasRange && this.TryReadAbsInfo(this._axes[i].Index, this._readState))
             {
                 this._readState.Refresh();
                 this._axes[i].SetValue(this._readState.Value, time);
@@ -335,12 +335,12 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
 
         for (int i = 0; i < this._hatCount; i++)
         {
-            if (this.TryReadElementState(this._hats[i].Index, this._readState))
+            if (this.TryReadAbsInfo(this._hats[i].Index, this._readState))
             {
                 this._readState.Refresh();
                 this._hats[i].SetAxis(this._readState.Value, 0, time);
             }
-            if (this.TryReadElementState(this._hats[i].AxisIndex, this._readState))
+            if (this.TryReadAbsInfo(this._hats[i].AxisIndex, this._readState))
             {
                 this._hats[i].SetAxis(this._readState.Value, 1, time);
             }
@@ -349,7 +349,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         this.ReadKeyState(this._readBuffer);
         for (int i = 0; i < this._buttonCount; i++)
         {
-            this._buttons[i].UpdateValue(this.GetElementIndex(this._buttons[i].Index, this._readBuffer), time);
+            this._buttons[i].UpdateValue(this.GetKeyValue(this._buttons[i].Index, this._readBuffer), time);
         }
     }
 
@@ -372,30 +372,30 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         this.ReadKeyState(this._readBuffer);
         try
         {
-            if (NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(1, keyBytes), keyBits) >= 0 &&
-                NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(3, absBytes), absBits) >= 0 &&
-                NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(2, relBytes), relBits) >= 0)
+            if (NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeEventBitsRequest(1, keyBytes), keyBits) >= 0 &&
+                NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeEventBitsRequest(3, absBytes), absBits) >= 0 &&
+                NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeEventBitsRequest(2, relBytes), relBits) >= 0)
             {
                 //Joystick buttons first, then the remaining button ranges
                 for (int i = 288; i <= 767; ++i)
                 {
                     if (NativeBitUtility.IsBitSet(i, keyBits))
                     {
-                        buttonsTemp.Add(new ButtonInput(i, this.GetElementIndex(i, this._readBuffer)));
+                        buttonsTemp.Add(new ButtonInput(i, this.GetKeyValue(i, this._readBuffer)));
                     }
                 }
                 for (int i = 256; i < 288; ++i)
                 {
                     if (NativeBitUtility.IsBitSet(i, keyBits))
                     {
-                        buttonsTemp.Add(new ButtonInput(i, this.GetElementIndex(i, this._readBuffer)));
+                        buttonsTemp.Add(new ButtonInput(i, this.GetKeyValue(i, this._readBuffer)));
                     }
                 }
                 for (int i = 0; i < 256; ++i)
                 {
                     if (NativeBitUtility.IsBitSet(i, keyBits))
                     {
-                        buttonsTemp.Add(new ButtonInput(i, this.GetElementIndex(i, this._readBuffer)));
+                        buttonsTemp.Add(new ButtonInput(i, this.GetKeyValue(i, this._readBuffer)));
                     }
                 }
 
@@ -406,7 +406,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
                     {
                         i = 23;
                     }
-                    else if (NativeBitUtility.IsBitSet(i, absBits) && this.TryReadElementState(i, this._readState))
+                    else if (NativeBitUtility.IsBitSet(i, absBits) && this.TryReadAbsInfo(i, this._readState))
                     {
                         axesTemp.Add(AxisState.CreateFromSettings(i, InputReadState.GetPointer(this._readState)));
                     }
@@ -417,7 +417,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
                 {
                     if (NativeBitUtility.IsBitSet(i, relBits))
                     {
-                        axesTemp.Add(this.ConvertElementIDToID(i));
+                        axesTemp.Add(this.CreateRelativeAxis(i));
                     }
                 }
 
@@ -426,10 +426,10 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
                 {
                     if (NativeBitUtility.IsBitSet(i, absBits) || NativeBitUtility.IsBitSet(i + 1, absBits))
                     {
-                        if (this.TryReadElementState(i, this._readState))
+                        if (this.TryReadAbsInfo(i, this._readState))
                         {
                             AxisRangeSettings range = new AxisRangeSettings(InputReadState.GetPointer(this._readState));
-                            if (this.TryReadElementState(i + 1, this._readState))
+                            if (this.TryReadAbsInfo(i + 1, this._readState))
                             {
                                 hatsTemp.Add(new StickAngleInput(i, i + 1, range, InputReadState.GetPointer(this._readState)));
                             }
@@ -471,16 +471,16 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         this._defaultAxisCount = this._defaultAxis == null ? 0 : 1;
     }
 
-    private bool TryReadElementState(int code, InputReadState state)
+    private bool TryReadAbsInfo(int code, InputReadState state)
     {
-        int result = NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeEffectRequest(code), InputReadState.GetPointer(state));
+        int result = NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(code), InputReadState.GetPointer(state));
         state.Refresh();
         return result >= 0;
     }
 
     private bool ReadKeyState(NativeBuffer buffer)
     {
-        if (NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeInfoRequest(buffer.Length), (IntPtr)buffer) < 0)
+        if (NativeIoctl.InvokeIoctl(this.Handle, (ulong)IoctlRequests.EncodeKeyStateRequest(buffer.Length), (IntPtr)buffer) < 0)
         {
             return false;
         }

@@ -18,9 +18,9 @@ internal partial class HidJoystick
     private int _buttonCount;
     private int _axisCount;
     private int _hatCount;
-    private Dictionary<int, ButtonInput> _buttonIndexToElementIdentifierId;
-    private Dictionary<int, AxisState> _axisIndexToElementIdentifierId;
-    private Dictionary<int, StickAngleInput> _hatIndexToElementIdentifierId;
+    private Dictionary<int, ButtonInput> _buttonsByCode;
+    private Dictionary<int, AxisState> _axesByCode;
+    private Dictionary<int, StickAngleInput> _hatsByCode;
 
     private InputReadState _readState;
     private NativeBuffer _readBuffer;
@@ -66,14 +66,13 @@ internal partial class HidJoystick
             {
                 for (int i = 0, count = bytesRead / this._evStructSize; i < count; i++)
                 {
-                    // Code is the event type, Length its code and Timestamp its value.
-                    if (events[i].Code != 2 || this._axisIndexToElementIdentifierId == null) continue;
-                    if (!this._axisIndexToElementIdentifierId.TryGetValue(events[i].Length, out AxisState axis) || axis.range.HasRange) continue;
-                    if (axis.IsAbsolute) axis.SetValue(events[i].Timestamp, time);
-                    else axis.AddValue(events[i].Timestamp, time);
+                    if (events[i].Type != 2 || this._axesByCode == null) continue;
+                    if (!this._axesByCode.TryGetValue(events[i].Code, out AxisState axis) || axis.range.HasRange) continue;
+                    if (axis.IsAbsolute) axis.SetValue(events[i].Value, time);
+                    else axis.AddValue(events[i].Value, time);
                 }
             }
         }
-        this.ReadEvents();
+        this.PollElementStates();
     }
 }

@@ -1,16 +1,16 @@
 internal static class IoctlRequests
 {
-	public struct DeviceInfo
+	public struct ForceFeedbackEffect
 	{
-		public ushort VendorId;
+		public ushort Type;
 
-		public short Flags;
+		public short Id;
 
-		public ushort ProductId;
+		public ushort Direction;
 
-		public KeyRange XRange;
+		public TriggerInfo Trigger;
 
-		public AxisRange YRange;
+		public ReplayInfo Replay;
 
 		public static int StructSize
 		{
@@ -27,65 +27,65 @@ internal static class IoctlRequests
 
 	public struct EventRecord
 	{
-		public DeviceHandles.HandlePair Header;
+		public DeviceHandles.HandlePair Time;
+
+		public ushort Type;
 
 		public ushort Code;
 
+		public int Value;
+	}
+
+	public struct AbsInfo
+	{
+		public int Value;
+
+		public int Minimum;
+
+		public int Maximum;
+
+		public int Fuzz;
+
+		public int Flat;
+
+		public int Resolution;
+	}
+
+	public struct ReplayInfo
+	{
 		public ushort Length;
 
-		public int Timestamp;
+		public ushort Delay;
 	}
 
-	public struct IoctlPayload
+	public struct TriggerInfo
 	{
-		public int Id;
+		public ushort Button;
 
-		public int Index;
-
-		public int Count;
-
-		public int Offset;
-
-		public int Capacity;
-
-		public int Reserved;
+		public ushort Interval;
 	}
 
-	public struct AxisRange
-	{
-		public ushort Minimum;
-
-		public ushort Maximum;
-	}
-
-	public struct KeyRange
-	{
-		public ushort Start;
-
-		public ushort End;
-	}
-
-	public static long EncodeInfoRequest(int length)
+	public static long EncodeKeyStateRequest(int length)
 	{
 		return NativeIoctl.BuildRequest(2u, 69, 24, length);
 	}
 
-	public static long EncodeAbsInfoRequest(int eventType, int length)
+	public static long EncodeEventBitsRequest(int eventType, int length)
 	{
 		return NativeIoctl.BuildRequest(2u, 69, 32 + eventType, length);
 	}
 
-	public static long EncodeEffectRequest(int axis)
+	public static long EncodeAbsInfoRequest(int code)
 	{
-		return NativeIoctl.BuildReadRequest(69, 64 + axis, System.Runtime.InteropServices.Marshal.SizeOf(typeof(IoctlPayload)));
+		return NativeIoctl.BuildReadRequest(69, 64 + code, System.Runtime.InteropServices.Marshal.SizeOf(typeof(AbsInfo)));
 	}
 
-	public static long EncodeDeviceInfoRequest()
+	public static long EncodeUploadEffectRequest()
 	{
-		return NativeIoctl.BuildRequest(1u, 69, 128, DeviceInfo.StructSize);
+		return NativeIoctl.BuildRequest(1u, 69, 128, ForceFeedbackEffect.StructSize);
 	}
 
-	public static long EncodeVersionRequest()
+	public static long EncodeEffectCountRequest()
 	{
 		return NativeIoctl.BuildReadRequest(69, 132, 4);
 	}

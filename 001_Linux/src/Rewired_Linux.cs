@@ -180,7 +180,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
         int numWordsNeeded = 1 + 50 / NativeBitUtility.PointerSize;
         int numBytesNeeded = numWordsNeeded * NativeBitUtility.PointerSize;
         Rewired.Utils.Classes.Data.NativeBuffer buf = new Rewired.Utils.Classes.Data.NativeBuffer(numWordsNeeded * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
-        long result = NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeAbsInfoRequest(21, numBytesNeeded), (nint)buf);
+        long result = NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeEventBitsRequest(21, numBytesNeeded), (nint)buf);
         if (result < 0) return false;
         descriptor.HasSine = NativeBitUtility.IsBitSet(90, (nint)buf);
         descriptor.HasConstant = NativeBitUtility.IsBitSet(82, (nint)buf);
@@ -197,7 +197,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
         descriptor.HasGain = NativeBitUtility.IsBitSet(96, (nint)buf);
         descriptor.HasAutocenter = NativeBitUtility.IsBitSet(97, (nint)buf);
         descriptor.HasRumble = NativeBitUtility.IsBitSet(80, (nint)buf);
-        NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeVersionRequest(), out long effectCountResult);
+        NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeEffectCountRequest(), out long effectCountResult);
         descriptor.EffectCount = (int)effectCountResult;
         return true;
     }
@@ -311,7 +311,7 @@ internal class DeviceInfo
 
 internal class AxisState : InputSourceBase
 {
-    public readonly AxisRange2 range;
+    public readonly AbsoluteAxisRange range;
     private readonly AxisRange axisRange;
     private bool isAbsolute;
     private double lastUpdateTime;
@@ -361,14 +361,14 @@ internal class AxisState : InputSourceBase
 
     private AxisState(int id, AxisRange axisRange = null) : base(id)
     {
-        range = AxisRange2.CreateEmpty();
+        range = AbsoluteAxisRange.CreateEmpty();
         this.axisRange = axisRange;
         SetValue(0, Rewired.ReInput.realTime);
     }
 
     private AxisState(int id, AxisRangeSettings axisInfo) : base(id)
     {
-        range = AxisRange2.FromSettings(axisInfo);
+        range = AbsoluteAxisRange.FromSettings(axisInfo);
         SetValue(axisInfo.DefaultValue, Rewired.ReInput.realTime);
     }
 
@@ -406,7 +406,7 @@ internal class AxisState : InputSourceBase
     }
 }
 
-internal class AxisRange2
+internal class AbsoluteAxisRange
 {
     public readonly bool HasRange;
     public readonly int Minimum;
@@ -416,24 +416,22 @@ internal class AxisRange2
     public readonly int Resolution;
     public readonly int Zero;
 
-    public bool IsRelative => HasRange;
-
-    public static AxisRange2 Create(int minimum, int maximum, int fuzz, int flat, int resolution)
+    public static AbsoluteAxisRange Create(int minimum, int maximum, int fuzz, int flat, int resolution)
     {
-        return new AxisRange2(minimum, maximum, fuzz, flat, resolution);
+        return new AbsoluteAxisRange(minimum, maximum, fuzz, flat, resolution);
     }
 
-    public static AxisRange2 CreateEmpty()
+    public static AbsoluteAxisRange CreateEmpty()
     {
-        return new AxisRange2();
+        return new AbsoluteAxisRange();
     }
 
-    private AxisRange2()
+    private AbsoluteAxisRange()
     {
         HasRange = false;
     }
 
-    private AxisRange2(int minimum, int maximum, int fuzz, int flat, int resolution)
+    private AbsoluteAxisRange(int minimum, int maximum, int fuzz, int flat, int resolution)
     {
         HasRange = true;
         Fuzz = fuzz;
@@ -473,7 +471,7 @@ internal class AxisRange2
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public static AxisRange2 FromSettings(AxisRangeSettings settings)
+    public static AbsoluteAxisRange FromSettings(AxisRangeSettings settings)
     {
         if (settings == null)
         {

@@ -4,8 +4,8 @@ internal class StickAngleInput : InputSourceBase {
 
     public readonly int AxisIndex;
     private int secondaryValue;
-    private AxisRange2 axisRangeX;
-    private AxisRange2 axisRangeY;
+    private AbsoluteAxisRange axisRangeX;
+    private AbsoluteAxisRange axisRangeY;
     private double ignoreInputUntilTime;
     private bool ignoringInput;
 
@@ -20,8 +20,8 @@ internal class StickAngleInput : InputSourceBase {
 
     public StickAngleInput(int index, int axisIndex, AxisRangeSettings xSettings, AxisRangeSettings ySettings) : base(index) {
         AxisIndex = axisIndex;
-        axisRangeX = AxisRange2.FromSettings(xSettings);
-        axisRangeY = AxisRange2.FromSettings(ySettings);
+        axisRangeX = AbsoluteAxisRange.FromSettings(xSettings);
+        axisRangeY = AbsoluteAxisRange.FromSettings(ySettings);
         double time = Rewired.ReInput.realTime;
         SetAxis(0, 0, time);
         SetAxis(0, 1, time);

@@ -4,40 +4,40 @@ using Rewired.Utils.Classes.Data;
 
 internal class AxisRange
 {
-    public int currentIndex;
-    public float weight;
-    public int previousIndex = int.MinValue;
-    public int previousCount = int.MinValue;
+    public int zero;
+    public float timeout;
+    public int minimum = int.MinValue;
+    public int maximum = int.MinValue;
 
-    public AxisRange(int previousIndex, int previousCount, int currentIndex, float weight)
+    public AxisRange(int minimum, int maximum, int zero, float timeout)
     {
-        this.previousIndex = previousIndex;
-        this.previousCount = previousCount;
-        this.currentIndex = currentIndex;
-        this.weight = weight;
+        this.minimum = minimum;
+        this.maximum = maximum;
+        this.zero = zero;
+        this.timeout = timeout;
     }
 
-    public int Minimum => previousIndex;
-    public int Maximum => previousCount;
-    public int Zero => currentIndex;
-    public float Timeout => weight;
+    public int Minimum => minimum;
+    public int Maximum => maximum;
+    public int Zero => zero;
+    public float Timeout => timeout;
 }
 
 internal class AxisRangeSettings
 {
-    public int kind;
-    public int flags;
-    public int count;
-    public int offset;
-    public int length;
-    public int capacity;
+    public int value;
+    public int minimum;
+    public int maximum;
+    public int fuzz;
+    public int flat;
+    public int resolution;
 
-    public int DefaultValue => kind;
-    public int Minimum => flags;
-    public int Maximum => count;
-    public int Fuzz => offset;
-    public int Flat => length;
-    public int Resolution => capacity;
+    public int DefaultValue => value;
+    public int Minimum => minimum;
+    public int Maximum => maximum;
+    public int Fuzz => fuzz;
+    public int Flat => flat;
+    public int Resolution => resolution;
 
     public AxisRangeSettings() { }
 
@@ -52,12 +52,12 @@ internal class AxisRangeSettings
     /// </summary>
     public void ReadFrom(IntPtr pointer)
     {
-        kind = Marshal.ReadInt32(pointer);
-        flags = Marshal.ReadInt32(pointer, 4);
-        count = Marshal.ReadInt32(pointer, 8);
-        offset = Marshal.ReadInt32(pointer, 12);
-        length = Marshal.ReadInt32(pointer, 16);
-        capacity = Marshal.ReadInt32(pointer, 20);
+        value = Marshal.ReadInt32(pointer);
+        minimum = Marshal.ReadInt32(pointer, 4);
+        maximum = Marshal.ReadInt32(pointer, 8);
+        fuzz = Marshal.ReadInt32(pointer, 12);
+        flat = Marshal.ReadInt32(pointer, 16);
+        resolution = Marshal.ReadInt32(pointer, 20);
     }
 }
 
@@ -69,15 +69,15 @@ internal class InputReadState
 
     public IntPtr Pointer => buffer;
 
-    public int Kind => settings.kind;
+    public int DefaultValue => settings.value;
 
-    public int Flags => settings.flags;
+    public int Minimum => settings.minimum;
 
-    public int Count => settings.count;
+    public int Maximum => settings.maximum;
 
-    public int Length => settings.length;
+    public int Flat => settings.flat;
 
-    public int Value => Kind;
+    public int Value => DefaultValue;
 
     /// <summary>
     /// The state itself: its implicit conversions give the buffer or the settings.
@@ -152,34 +152,30 @@ internal struct UdevEvent
 internal class OutputReport : NativeBuffer
 {
     /// <summary>
-    /// Size is at byte 0 and Code at byte 2. RumbleState adds VendorId at 16 and ProductId at 18,
-    /// so DeviceInfo.StructSize must be at least 20.
+    /// Type is at byte 0 and Id at byte 2. RumbleState adds the strong magnitude at 16 and the weak
+    /// one at 18, so ForceFeedbackEffect.StructSize must be at least 20.
     /// </summary>
-    public ushort Size { set { Write(value, 0); } }
+    public ushort Type { set { Write(value, 0); } }
 
-    public short Code { get { return ReadShort(2); } set { Write(value, 2); } }
+    public short Id { get { return ReadShort(2); } set { Write(value, 2); } }
 
-    public short EffectId => Code;
+    public short EffectId => Id;
 
-    public OutputReport() : base(IoctlRequests.DeviceInfo.StructSize)
+    public OutputReport() : base(IoctlRequests.ForceFeedbackEffect.StructSize)
     {
     }
 }
 
 internal class RumbleState : OutputReport
 {
-    public ushort ProductId { set { Write(value, 18); } }
+    public ushort StrongMagnitude { set { Write(value, 16); } }
 
-    public ushort VendorId { set { Write(value, 16); } }
-
-    public ushort StrongMagnitude { set { VendorId = value; } }
-
-    public ushort WeakMagnitude { set { ProductId = value; } }
+    public ushort WeakMagnitude { set { Write(value, 18); } }
 
     public RumbleState()
     {
         // Written after the base constructor has allocated the buffer.
-        Size = 80;
-        Code = -1;
+        Type = 80;
+        Id = -1;
     }
 }

@@ -6,7 +6,7 @@ namespace Tests.Linux;
 public class ElementRuleTests
 {
     private static AxisRangeSettings Abs(int value, int min, int max) =>
-        new AxisRangeSettings { kind = value, flags = min, count = max };
+        new AxisRangeSettings { value = value, minimum = min, maximum = max };
 
     [Theory]
     [InlineData(-32768, 32767, 0)]
@@ -16,7 +16,7 @@ public class ElementRuleTests
     [InlineData(-10, 0, 0)]
     public void AxisRangeZero(int min, int max, int zero)
     {
-        Assert.Equal(zero, AxisRange2.Create(min, max, 0, 0, 0).Zero);
+        Assert.Equal(zero, AbsoluteAxisRange.Create(min, max, 0, 0, 0).Zero);
     }
 
     [Fact]

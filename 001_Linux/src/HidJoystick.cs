@@ -195,7 +195,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
 
     void SendVibrationEvent(OutputReport e)
     {
-        int offset = DeviceHandles.HandlePair.ByteSize;
+        int offset = NativeTime.TimeValue.ByteSize;
         //EV_FF
         this._writeBuffer.Write((ushort)21, offset);
         offset += 2;
@@ -231,7 +231,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         }
         for (int i = 0; i < this._axisCount; i++)
         {
-            if (this._axes[i].WasTrueThisFrame)
+            if (this._axes[i].HasBeenActive)
             {
                 this._hasPendingChanges = true;
                 return true;
@@ -239,7 +239,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         }
         for (int i = 0; i < this._buttonCount; i++)
         {
-            if (this._buttons[i].WasTrueThisFrame)
+            if (this._buttons[i].HasBeenActive)
             {
                 this._hasPendingChanges = true;
                 return true;
@@ -247,7 +247,7 @@ internal partial class HidJoystick : VibrationSourceBase, IDisposable, IControll
         }
         for (int i = 0; i < this._hatCount; i++)
         {
-            if (this._hats[i].WasTrueThisFrame)
+            if (this._hats[i].HasBeenActive)
             {
                 this._hasPendingChanges = true;
                 return true;

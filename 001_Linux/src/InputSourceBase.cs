@@ -12,7 +12,7 @@ internal abstract class InputSourceBase {
         }
     }
 
-    public bool WasTrueThisFrame {
+    public bool HasBeenActive {
         get {
             return EverTrue;
         }

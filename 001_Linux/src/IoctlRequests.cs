@@ -27,7 +27,7 @@ internal static class IoctlRequests
 
 	public struct EventRecord
 	{
-		public DeviceHandles.HandlePair Time;
+		public NativeTime.TimeValue Time;
 
 		public ushort Type;
 

@@ -91,7 +91,7 @@ internal class UdevInputWatcher : IDisposable {
 
     private void StartUdevMonitor(IntPtr udev) {
         m_buffer = NativeBitArray.CreateBuffer();
-        m_timeout = new NativeBuffer(DeviceHandles.HandlePair.ByteSize);
+        m_timeout = new NativeBuffer(NativeTime.TimeValue.ByteSize);
         m_udevMon = LibudevLoader.CreateMonitor(udev, "udev");
         LibudevLoader.AddMonitorFilter(m_udevMon, "input", null);
         LibudevLoader.EnableReceiving(m_udevMon);

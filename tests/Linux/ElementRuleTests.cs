@@ -24,7 +24,7 @@ public class ElementRuleTests
     {
         var axis = AxisState.CreateFromSettings(1, Abs(255, 0, 255));
         Assert.Equal(1f, axis.ScaledValue);
-        Assert.True(axis.WasTrueThisFrame);
+        Assert.True(axis.HasBeenActive);
 
         axis.SetValue(0, 0);
         Assert.Equal(-1f, axis.ScaledValue);
@@ -59,6 +59,6 @@ public class ElementRuleTests
             hat.SetAxis(y, 1, 0);
             Assert.Equal(angle, hat.Angle);
         }
-        Assert.True(hat.WasTrueThisFrame);
+        Assert.True(hat.HasBeenActive);
     }
 }

@@ -1,10 +1,10 @@
 using System;
 using Rewired.Utils.Classes.Data;
 
-internal static class DeviceHandles {
-    public struct HandlePair {
-        public IntPtr First;
-        public IntPtr Second;
+internal static class NativeTime {
+    public struct TimeValue {
+        public IntPtr Seconds;
+        public IntPtr Microseconds;
 
         public static Int32 ByteSize {
             get {

@@ -130,7 +130,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
             {
                 if (knownLinuxControllers[i] == null) continue;
                 IInputDevice device = knownLinuxControllers[i].hardwareJoystick;
-                if (device != null) ((IController)device).Release();
+                if (device != null) device.Release();
             }
         }
         if (_inputSource != null) ((IDisposable)_inputSource).Dispose();
@@ -206,7 +206,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
         {
             if (connectedControllers[i] == null) continue;
             IInputDevice device = connectedControllers[i];
-            IController controller = (IController)device;
+            IController controller = device;
 
             BridgedJoystick newEntry = new BridgedJoystick(_hardwareMapProvider);
             newEntry.hardwareJoystick = device;
@@ -411,7 +411,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
             count = controllers.Count;
             for (int i = 0; i < count; i++)
             {
-                if (controllers[i] != null && !ExistingJoystickIdContainsJoystickInstanceId(((IController)controllers[i]).InstanceGuid)) return true;
+                if (controllers[i] != null && !ExistingJoystickIdContainsJoystickInstanceId(controllers[i].InstanceGuid)) return true;
             }
         }
         {
@@ -438,7 +438,7 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
         for (int i = 0, max = updatedControllers.Count; i < max; i++)
         {
             if (updatedControllers[i] == null) continue;
-            if (((IController)updatedControllers[i]).InstanceGuid == instanceId) return true;
+            if (updatedControllers[i].InstanceGuid == instanceId) return true;
         }
         return false;
     }
@@ -629,13 +629,13 @@ internal class BridgedJoystickInputManager : Rewired.PlatformInputManager
         [CustomObfuscation(rename = false)]
         public void SetVibration(float amount, int motorIndex)
         {
-            ((IController)hardwareJoystick).SetVibration(motorIndex, amount, false);
+            hardwareJoystick.SetVibration(motorIndex, amount, false);
         }
 
         [CustomObfuscation(rename = false)]
         public void StopVibration()
         {
-            ((IController)hardwareJoystick).StopVibration();
+            hardwareJoystick.StopVibration();
         }
 
         public BridgedJoystick(Func<BridgedControllerHWInfo, HardwareJoystickMap_InputManager> hardwareMapProvider)

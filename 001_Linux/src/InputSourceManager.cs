@@ -35,7 +35,7 @@ internal class InputSourceManager : System.IDisposable, Rewired.Interfaces.IInpu
 	{
 		for (int i = 0; i < devices.Count; i++)
 		{
-			((IController)devices[i]).Update(updateLoop);
+			devices[i].Update(updateLoop);
 		}
 	}
 
@@ -47,7 +47,7 @@ internal class InputSourceManager : System.IDisposable, Rewired.Interfaces.IInpu
 			IInputDevice device = devices[i];
 			if (device != null)
 			{
-				((IController)device).UpdateFinished();
+				device.UpdateFinished();
 			}
 		}
 	}

@@ -105,7 +105,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         } else if (deviceId >= count) {
             deviceId = 0;
         }
-        monitoredDeviceId = ((IController)joysticks[deviceId]).deviceInstanceGuid;
+        monitoredDeviceId = joysticks[deviceId].deviceInstanceGuid;
 
         // Check if device changed
         bool deviceChanged = false;
@@ -117,20 +117,20 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         if ((monitoredDevice == null) || deviceChanged) {
             // The previous device's update callback is removed before another device is selected.
             // OnDestroy does the same for the last one.
-            if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
+            if(monitoredDevice != null) monitoredDevice.RemoveUpdateCallback();
             monitoredDevice = joysticks[deviceId];
             if(monitoredDevice == null) return;
-            ((IController)monitoredDevice).Reset();
+            monitoredDevice.Reset();
         }
 
         // Print list of joysticks
         if(count > 0) outString += count.ToString() + " connected devices:\n";
         for(int i = 0; i < count; i++) {
-            outString += ((IController)joysticks[i]).name + "\n";
+            outString += joysticks[i].name + "\n";
         }
         outString += "\n";
 
-        IController controller = (IController)monitoredDevice;
+        IController controller = monitoredDevice;
 
         // Print current device info
         outString += "Current Device " + deviceId.ToString() + ": \"" + controller.name + "\"\n";
@@ -152,7 +152,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
         if (deviceChanged)
         { // only log if device changed to prevent log spam
             Rewired.Logger.Log("" +
-                  "Device Name: \"" + ((IController)joysticks[deviceId]).productName + "\"\n" +
+                  "Device Name: \"" + joysticks[deviceId].productName + "\"\n" +
                   "Identifier: " + controller.descriptiveDeviceName.ToString() + "\n");
         }
 
@@ -189,7 +189,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
 
     public void OnDestroy()
     {
-        if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
+        if(monitoredDevice != null) monitoredDevice.RemoveUpdateCallback();
         if(!isStarted) return;
         Rewired.ReInput.primaryInputManager.SystemDeviceConnectedEvent -= OnDeviceConnectedEvent;
         Rewired.ReInput.primaryInputManager.SystemDeviceDisconnectedEvent -= OnDeviceDisconnectedEvent;
@@ -228,7 +228,7 @@ internal sealed class LinuxJoystickElementIdentifier : Rewired.Interfaces.IEleme
     private void Reset()
     {
         deviceId = 0;
-        if(monitoredDevice != null) ((IController)monitoredDevice).RemoveUpdateCallback();
+        if(monitoredDevice != null) monitoredDevice.RemoveUpdateCallback();
         monitoredDevice = null;
         monitoredDeviceId = Guid.Empty;
         joysticks = null;

@@ -201,14 +201,14 @@ internal class UdevInputWatcher : IDisposable {
                 var ctrlWithSyspath = GetControllerWithDevicePath(m_controllers, udev);
                 if(ctrlWithSyspath != null) {
                     // Controller for the same device found. Use this controller instead.
-                    newList.Add((IController)ctrlWithSyspath);
+                    newList.Add(ctrlWithSyspath);
                     continue;
                 }
 
                 // No controller for the same device exists, add a new controller
                 var newCtrl = new HidJoystick(udev);
                 if(newCtrl.IsUsable == false) newCtrl.Dispose();
-                else newList.Add((IController)newCtrl);
+                else newList.Add(newCtrl);
             }
             
             // Update the master controllers list with the new list

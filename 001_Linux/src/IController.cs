@@ -49,7 +49,7 @@ internal interface IController : IDisposable
 
   void Refresh();
 
-  bool HasFeature(DeviceInfo deviceInfo);
+  bool IsSameDevice(DeviceInfo deviceInfo);
 
   void SetVibration(int motorIndex, float level, bool stopOtherMotors);
 

@@ -232,7 +232,7 @@ internal class UdevInputWatcher : IDisposable {
         // Search for controller for the same device
         for(int i = 0; i < list.Count; i++) {
             var ctrl = list[i] as VibrationSourceBase;
-            if(ctrl != null && ctrl.HasFeature(deviceData)) return ctrl;
+            if(ctrl != null && ctrl.IsSameDevice(deviceData)) return ctrl;
         }
         return null;
     }

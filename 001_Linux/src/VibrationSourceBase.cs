@@ -134,7 +134,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
     {
     }
 
-    public bool HasFeature(DeviceInfo deviceInfo)
+    public bool IsSameDevice(DeviceInfo deviceInfo)
     {
         if (deviceInfo == null) return false;
         return this.deviceInfo.IsSameDevice(deviceInfo);

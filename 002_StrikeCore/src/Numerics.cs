@@ -1,6 +1,5 @@
 using System;
-using AggressiveInlining = System.Runtime.CompilerServices.MethodImplAttribute;
-using OptimizationOption = System.Runtime.CompilerServices.MethodImplOptions;
+using System.Runtime.CompilerServices;
 
 namespace StrikeCore
 {
@@ -16,7 +15,7 @@ namespace StrikeCore
         /// min is checked first, so if min is above max the result is min for values below min and
         /// max otherwise. Clamp(5, 10, 0) gives 10 and Clamp(12, 10, 0) gives 0.
         /// </summary>
-        [AggressiveInlining(OptimizationOption.AggressiveInlining)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
         {
             //Clamps value between min and max
@@ -28,7 +27,7 @@ namespace StrikeCore
         /// <summary>
         /// Rounds toward positive infinity: 1.2 gives 2 and -1.5 gives -1.
         /// </summary>
-        [AggressiveInlining(OptimizationOption.AggressiveInlining)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     }
 }

@@ -22,7 +22,7 @@ namespace StrikeCore
         /// Maps a file name to its disk path, or to the "%internal%" marker for configs held in
         /// memory.
         /// </summary>
-        private static ConcurrentDictionary<string, string> fileNameToPathPath = new ConcurrentDictionary<string, string>();
+        private static ConcurrentDictionary<string, string> fileNameToFilePath = new ConcurrentDictionary<string, string>();
 
         /// <summary>
         /// naming the internal config files as they are, sure, unless there is a name collision with any file on disk
@@ -50,7 +50,7 @@ namespace StrikeCore
         {
             // Re-registering replaces the path. Dropping any internal data makes OpenIni read the
             // disk file from now on.
-            fileNameToPathPath[fileName] = filePath;
+            fileNameToFilePath[fileName] = filePath;
 
             //remove the file if previously internal, in case of a config on disk get made to override it in the future
             if (fileNameToInternalData.ContainsKey(fileName))
@@ -64,7 +64,7 @@ namespace StrikeCore
         public static string RegisterInternalConfigFileName(string fileName, string configFileData)
         {
             //fake out file path so the rest of the code works
-            fileNameToPathPath[fileName] = "%internal%";
+            fileNameToFilePath[fileName] = "%internal%";
             fileNameToInternalData[fileName] = configFileData;
 
             return fileName;
@@ -82,13 +82,13 @@ namespace StrikeCore
         private static INIParser OpenIni(string fileName)
         {
             // Returns null for unregistered names, so callers must check for it.
-            if (!fileNameToPathPath.ContainsKey(fileName))
+            if (!fileNameToFilePath.ContainsKey(fileName))
             {
                 return null;
             }
 
             INIParser ini = new INIParser();
-            string filePath = fileNameToPathPath[fileName];
+            string filePath = fileNameToFilePath[fileName];
 
             if (filePath == "%internal%")
             {
@@ -189,7 +189,7 @@ namespace StrikeCore
         {
             // Throws KeyNotFoundException for an unregistered name. The registration and in-memory
             // settings stay; only the disk file goes.
-            string filePath = fileNameToPathPath[filename];
+            string filePath = fileNameToFilePath[filename];
             if (File.Exists(filePath))
             {
                 File.Delete(filePath);
@@ -222,7 +222,7 @@ namespace StrikeCore
                 {
                     gameSettings.TryRemove(setting, out _);
 
-                    fileNameToPathPath.TryRemove(filename, out _);
+                    fileNameToFilePath.TryRemove(filename, out _);
 
                     fileNameToInternalData.TryRemove(filename, out _);
                 }
@@ -284,9 +284,9 @@ namespace StrikeCore
             // The name must be registered or the lookup throws. With no file on disk nothing is
             // read, and Commit(true) writes every setting of every registered file, not only this
             // one.
-            if (fileNameToPathPath[fileName] != "%internal%" && !File.Exists(fileNameToPathPath[fileName]))
+            if (fileNameToFilePath[fileName] != "%internal%" && !File.Exists(fileNameToFilePath[fileName]))
             {
-                Logging.Log.LogFormatInfo("Writing default config {0}", fileNameToPathPath[fileName],
+                Logging.Log.LogFormatInfo("Writing default config {0}", fileNameToFilePath[fileName],
                     "Load", "E:\\development\\2guitargame\\Assets\\Scripts\\StrikeCore\\Settings.cs", 329);
                 Commit(true);
                 return;
@@ -359,7 +359,7 @@ namespace StrikeCore
                     string lookup = sectionKey.FileName;
 
                     // Unregistered files are skipped without a message.
-                    if (!fileNameToPathPath.ContainsKey(lookup))
+                    if (!fileNameToFilePath.ContainsKey(lookup))
                     {
                         continue;
                     }

@@ -9,7 +9,7 @@ namespace Tests.StrikeCore;
 public class HelperTests
 {
     [Fact]
-    public void S9_HexColorAndStringUtils()
+    public void HexColorAndStringUtils()
     {
         Assert.Equal(new HexColor(0x7F, 0xA0, 0x0B), HexColor.FromHexString("#7fA00b"));
         Assert.Equal("#7FA00B", HexColor.ToHexString(new HexColor(0x7F, 0xA0, 0x0B)));
@@ -47,7 +47,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void S10_PlayerStats()
+    public void PlayerStats()
     {
         var stats = new PlayerStats { score = 3000, soloScore = 500, chartBaseScore = 1000, notesHit = 2, totalNotes = 3, combo = 3 };
         Assert.Equal(3500, stats.TotalScore);
@@ -61,7 +61,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void S11_SongHashComparesChecksums()
+    public void SongHashComparesChecksums()
     {
         byte[] chart = { 1, 2, 3, 4 };
         SongHash a = default, b = default, c = default, lastByte = default;
@@ -89,7 +89,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void S12_RangesClampToTheList()
+    public void RangesClampToTheList()
     {
         var list = new List<int> { 10, 11, 12, 13, 14 };
         var forward = new List<int>();

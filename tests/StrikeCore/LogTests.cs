@@ -21,7 +21,7 @@ public class LogTests
     }
 
     [Fact]
-    public void S13_LogFiltersFormatsAndHandsOnToTheProvider()
+    public void LogFiltersFormatsAndHandsOnToTheProvider()
     {
         var provider = new ListProvider();
         Log.AddLogProvider(new LevelFilter(LogLevel.Information), new DefaultLogFormatter(), provider);

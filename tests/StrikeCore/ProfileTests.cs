@@ -17,7 +17,7 @@ public class ProfileTests
     }
 
     [Fact]
-    public void S6_ToggleModifierSwitchesOnAndOff()
+    public void ToggleModifierSwitchesOnAndOff()
     {
         var profile = Guitar();
         Assert.Equal(Modifier.None, profile.noteModifier);
@@ -90,7 +90,7 @@ public class ProfileTests
     }
 
     [Fact]
-    public void S7_RemoteProfileRoundTrip()
+    public void RemoteProfileRoundTrip()
     {
         var local = new BasePlayerProfile(4, 4, 2, "");
         local.colorSettings.SetupSettings("");

@@ -7,7 +7,7 @@ namespace Tests.StrikeCore;
 public class SettingKindTests
 {
     [Fact]
-    public void S5_GameSettingViewsAndSteps()
+    public void GameSettingViewsAndSteps()
     {
         var volume = new GameSetting(Settings.NoSection, "volume", 50, 0, 100, 30);
         Assert.Equal(0.5f, volume.GetFloatPercent);

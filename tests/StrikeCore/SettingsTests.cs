@@ -23,7 +23,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S1_LoadWritesMissingFileThenCommitWritesChanges()
+    public void LoadWritesMissingFileThenCommitWritesChanges()
     {
         string file = NewFile(out string path);
         var section = Settings.RegisterSection(file, "audio");
@@ -76,7 +76,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S2_InternalConfigLoadsFromString()
+    public void InternalConfigLoadsFromString()
     {
         string file = Settings.RegisterInternalConfigFileName("internal" + Guid.NewGuid().ToString("N"),
             "[video]\nfps = 144\nscale = 0.75\nname = <b>Main</b>\n");
@@ -93,7 +93,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S3_SectionsAreQueriedRenamedAndDeleted()
+    public void SectionsAreQueriedRenamedAndDeleted()
     {
         string file = NewFile(out string path, "[keep]\nk = 1\n[old]\nv = 3\n");
         var keep = Settings.RegisterSection(file, "keep");
@@ -122,7 +122,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S4_InitSettingsRunsInitMethodsOfSealedAndStaticClassesOnly()
+    public void InitSettingsRunsInitMethodsOfSealedAndStaticClassesOnly()
     {
         Settings.InitSettings();
         Settings.InitSettings();
@@ -133,7 +133,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S5_ColorStringAndArraySettingsUseTheirFileForms()
+    public void ColorStringAndArraySettingsUseTheirFileForms()
     {
         string file = NewFile(out string path,
             "[look]\ntint = #0A0B0C\nbroken = red\n[items]\ncap = 1\nitemsX = junk\nitems-1 = x\nitems0 = a\nitems2 = b\nitems7 = c\n");
@@ -173,7 +173,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S6_ProfileSettingsLiveInTheirProfileSection()
+    public void ProfileSettingsLiveInTheirProfileSection()
     {
         string file = NewFile(out string path, "[profile3]\nnote_speed = 12\n");
         var profile = new BasePlayerProfile(3, 4, 2, file);
@@ -189,7 +189,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void S8_ColorProfileAndHighwaySettingsRegisterTheirSections()
+    public void ColorProfileAndHighwaySettingsRegisterTheirSections()
     {
         string file = NewFile(out string path);
         var colors = new ColorSettings();

@@ -9,12 +9,12 @@ using Xunit;
 namespace Tests.Linux;
 
 [Collection("Linux")]
-public class JobTests
+public class PlugInTests
 {
     private const string Usb = "Stand-in USB Pad", Bluetooth = "Stand-in BT Pad";
 
     [Fact]
-    public void L1_InitializerCreatesTheManagerAndTheTool()
+    public void InitializerCreatesTheManagerAndTheTool()
     {
         using var host = new Host();
         Assert.Same(host.Manager, host.Manager.primaryInputManager);
@@ -24,7 +24,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L2_DiscoveryRegistersThePadWithItsCountsNamesAndIds()
+    public void DiscoveryRegistersThePadWithItsCountsNamesAndIds()
     {
         using var pads = Host.Plugged("usb-pad");
         using var host = new Host();
@@ -42,7 +42,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L3_UpdateFillsValuesThroughTheGenericMap()
+    public void UpdateFillsValuesThroughTheGenericMap()
     {
         using var pads = Host.Plugged("usb-pad");
         using var host = new Host();
@@ -58,7 +58,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L4_HotPlugRaisesEventsAndAReturningPadKeepsItsIds()
+    public void HotPlugRaisesEventsAndAReturningPadKeepsItsIds()
     {
         using var pads = Host.Plugged("usb-pad");
         using var host = new Host();
@@ -87,7 +87,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L5_VibrationUploadsARumbleEffectAndPlaysIt()
+    public void VibrationUploadsARumbleEffectAndPlaysIt()
     {
         using var pads = Host.Plugged("usb-pad");
         using var host = new Host();
@@ -106,7 +106,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L6_SteamListsLeaveDevicesOut()
+    public void SteamListsLeaveDevicesOut()
     {
         using var pads = Host.Plugged("usb-pad", "bt-pad");
         try
@@ -127,7 +127,7 @@ public class JobTests
     }
 
     [Fact]
-    public void L7_ElementIdentifierListsPadsAndSwitchesWithPlusAndMinus()
+    public void ElementIdentifierListsPadsAndSwitchesWithPlusAndMinus()
     {
         using var pads = Host.Plugged("usb-pad", "bt-pad");
         using var host = new Host();

@@ -12,7 +12,7 @@ internal class StickAngleInput : InputSourceBase {
     public int Angle {
         get {
             if (RawValue == 0 && secondaryValue == 0) return -1;
-            int angle = (int)(Math.Atan2((double)RawValue, (double)(secondaryValue * -1f)) * 180 / Math.PI);
+            int angle = (int)(Math.Atan2(RawValue, secondaryValue * -1f) * 180 / Math.PI);
             if (angle < 0) angle += 360;
             return angle * 100;
         }

@@ -179,7 +179,7 @@ internal abstract partial class VibrationSourceBase : IDisposable, IController
         if (!IsHandleValid) return false;
         int numWordsNeeded = 1 + 50 / NativeBitUtility.PointerSize;
         int numBytesNeeded = numWordsNeeded * NativeBitUtility.PointerSize;
-        Rewired.Utils.Classes.Data.NativeBuffer buf = new Rewired.Utils.Classes.Data.NativeBuffer(numWordsNeeded * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
+        Rewired.Utils.Classes.Data.NativeBuffer buf = new Rewired.Utils.Classes.Data.NativeBuffer(numBytesNeeded);
         long result = NativeIoctl.InvokeIoctl(Handle, (ulong)IoctlRequests.EncodeEventBitsRequest(21, numBytesNeeded), (nint)buf);
         if (result < 0) return false;
         descriptor.HasSine = NativeBitUtility.IsBitSet(90, (nint)buf);

@@ -1,16 +1,16 @@
 internal class NativeIoctl
 {
 	[System.Runtime.InteropServices.DllImport("libc.so.6", EntryPoint = "ioctl")]
-	private static extern int Ioctl64(int p0, ulong p1, System.IntPtr p2);
+	private static extern int Ioctl64(int fd, ulong request, System.IntPtr data);
 
 	[System.Runtime.InteropServices.DllImport("libc.so.6", EntryPoint = "ioctl")]
-	private static extern int Ioctl64(int p0, ulong p1, out long p2);
+	private static extern int Ioctl64(int fd, ulong request, out long result);
 
 	[System.Runtime.InteropServices.DllImport("libc.so.6", EntryPoint = "ioctl")]
-	private static extern int Ioctl32(int p0, uint p1, System.IntPtr p2);
+	private static extern int Ioctl32(int fd, uint request, System.IntPtr data);
 
 	[System.Runtime.InteropServices.DllImport("libc.so.6", EntryPoint = "ioctl")]
-	private static extern int Ioctl32(int p0, uint p1, out long p2);
+	private static extern int Ioctl32(int fd, uint request, out long result);
 
 	public static int InvokeIoctl(int fd, ulong request, System.IntPtr data)
 	{

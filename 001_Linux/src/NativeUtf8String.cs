@@ -5,21 +5,21 @@ using System.Text;
 
 internal struct NativeUtf8String
 {
-	public unsafe NativeUtf8String(void* a)
+	public unsafe NativeUtf8String(void* pointer)
 	{
-		this.pointer = a;
+		this.pointer = pointer;
 	}
 
 	[SpecialName]
-	public unsafe static NativeUtf8String FromPointer(void* a)
+	public unsafe static NativeUtf8String FromPointer(void* pointer)
 	{
-		return new NativeUtf8String(a);
+		return new NativeUtf8String(pointer);
 	}
 
 	[SpecialName]
-	public static string ToManagedString(NativeUtf8String a)
+	public static string ToManagedString(NativeUtf8String value)
 	{
-		return a.ToString();
+		return value.ToString();
 	}
 
 	public override unsafe string ToString()
@@ -31,13 +31,13 @@ internal struct NativeUtf8String
 		return NativeUtf8String.ReadUtf8(this.pointer);
 	}
 
-	private unsafe static string ReadUtf8(void* a)
+	private unsafe static string ReadUtf8(void* pointer)
 	{
-		if (a == null)
+		if (pointer == null)
 		{
 			return string.Empty;
 		}
-		byte* ptr = (byte*)a;
+		byte* ptr = (byte*)pointer;
 		int i;
 		for (i = 0; ptr[i] != 0; i++)
 		{
@@ -53,16 +53,16 @@ internal struct NativeUtf8String
 			{
 				NativeUtf8String.GrowBuffer(i);
 			}
-			Marshal.Copy(new IntPtr(a), NativeUtf8String.buffer, 0, i);
+			Marshal.Copy(new IntPtr(pointer), NativeUtf8String.buffer, 0, i);
 			@string = Encoding.UTF8.GetString(NativeUtf8String.buffer, 0, i);
 		}
 		return @string;
 	}
 
-	private static void GrowBuffer(int a)
+	private static void GrowBuffer(int minimumLength)
 	{
 		int i;
-		for (i = NativeUtf8String.buffer.Length; i < a; i += 100)
+		for (i = NativeUtf8String.buffer.Length; i < minimumLength; i += 100)
 		{
 		}
 		NativeUtf8String.buffer = new byte[i];
